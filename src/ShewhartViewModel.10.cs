@@ -12,7 +12,6 @@ using Rennodex.Chromatogram.Manager;
 using System.Linq;
 using System.Xml;
 using Ionic.Zlib;
-using Rennodex.Chromatogram.Project.Views;
 using System.Windows.Forms;
 using OxyPlot;
 using OxyPlot.Series;
@@ -353,7 +352,7 @@ namespace ShewhartControlCards
             try
             {
                 string logsPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Rennodex\Logs\Shewhart\";
-                string dirPath = Path.Combine(logsPath, "Log");
+                string dirPath = logsPath;
                 if (Directory.Exists(dirPath))
                 {
                     string[] allFiles = Directory.GetFiles(dirPath);

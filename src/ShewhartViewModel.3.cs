@@ -7,9 +7,9 @@ using System.Windows;
 using System.Windows.Input;
 using ShewhartControlCards.HelperClasses;
 using ShewhartControlCards.Properties;
-using Chromatec.Chromatogram.Manager;
-using Chromatec.Chromatogram.Model;
-using Chromatec.Chromatogram.Project;
+using Rennodex.Chromatogram.Manager;
+using Rennodex.Chromatogram.Model;
+using Rennodex.Chromatogram.Project;
 using ShewhartControlCards.CheckChromatogram;
 using OxyPlot;
 using OxyPlot.Annotations;
@@ -20,7 +20,6 @@ using System.Windows.Forms.Integration;
 using System.Windows.Threading;
 using System.Xml.Serialization;
 using Ionic.Zip;
-using ExcelClass = ShewhartControlCards.ExcelExport.ExcelClass;
 
 namespace ShewhartControlCards
 {
@@ -747,7 +746,7 @@ namespace ShewhartControlCards
                     {
                         // Entries are extracted by bare file name into a fixed folder, overwriting
                         // what is there; this is not the folder Save writes to.
-                        using (System.IO.FileStream z = System.IO.File.Open(@"C:\ProgramData\Chromatec\Shewhart\" + Path.GetFileName(e.FileName), System.IO.FileMode.Create, System.IO.FileAccess.Write))
+                        using (System.IO.FileStream z = System.IO.File.Open(Directory.CreateDirectory(@"C:\ProgramData\Chromatec\Shewhart\").FullName + Path.GetFileName(e.FileName), System.IO.FileMode.Create, System.IO.FileAccess.Write))
                         {
                             e.Extract(z);
                         }

@@ -97,11 +97,11 @@ namespace ShewhartControlCards
                 foreach (var component in CheckedComponentCollection)
                 {
                     //define quantity of components for calculate
-                    if (component.PeakData.CalibrationFunc.GetType() == typeof(Chromatec.Chromatogram.Model.PolynomialCalibrationFunction))
+                    if (component.PeakData.CalibrationFunc.GetType() == typeof(Rennodex.Chromatogram.Model.PolynomialCalibrationFunction))
                     {
                         // Only polynomial calibrations carry a coefficient list K. Peaks with any
                         // other calibration type are skipped entirely.
-                        var koeffsOfComponent = ((component.PeakData.CalibrationFunc as Chromatec.Chromatogram.Model.PolynomialCalibrationFunction).K);
+                        var koeffsOfComponent = ((component.PeakData.CalibrationFunc as Rennodex.Chromatogram.Model.PolynomialCalibrationFunction).K);
 
                         componentWithKoefInPeriod.Add(new ComponentWithKoef
                         { Koeffs = koeffsOfComponent, PeakData = component });

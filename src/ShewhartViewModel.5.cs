@@ -9,20 +9,14 @@ using System.Windows.Media;
 using Rennodex.Chromatogram.Model;
 using Microsoft.Win32;
 using System.Windows.Forms;
-using Rennodex.Chromatogram.Manager.Classes;
-using Rennodex.Chromatogram.Model.Classes;
 using OxyPlot;
 using OxyPlot.Axes;
 using OxyPlot.Series;
 using ColorConverter = System.Windows.Media.ColorConverter;
-using Peaks = Rennodex.Chromatogram.Model.Classes.Peaks;
-using Peak = Rennodex.Chromatogram.Model.Classes.Peaks;
+using Peak = ShewhartControlCards.Peaks;
 using MessageBox = System.Windows.MessageBox;
 using OxyPlot.Annotations;
 using ShewhartControlCards.HelperClasses;
-using Rennodex.Chromatogram.Manager.Logger;
-using Rennodex.Chromatogram.Manager.Info;
-using Rennodex.Chromatogram.Model.Info;
 
 #endregion
 

@@ -469,8 +469,8 @@ namespace ShewhartControlCards
                                 CentralPointsR.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), ZeroR));
                                 // Here the R limits use the B5 and B6 rows of the coefficient
                                 // tables instead of the D rows.
-                                UclPointsR.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), CoefB5[WatchNumber - 2] * ZeroMu));
-                                var xRef165 = CoefB6[WatchNumber - 2] * ZeroMu;
+                                UclPointsR.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), CoefB6[WatchNumber - 2] * ZeroMu));
+                                var xRef165 = CoefB5[WatchNumber - 2] * ZeroMu;
                                 LclPointsR.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), xRef165 < 0 ? 0 : xRef165));
                                 double xRef166 = UclPointsR[0].Y;
                                 double xRef167 = (xRef166 - CentralPointsR[0].Y) * 2 / 3;
@@ -522,8 +522,8 @@ namespace ShewhartControlCards
                                     CentralPointsR.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), subGroup[i].AvgR));
                                 // Data-based branch: the R limits use the B3 and B4 rows applied
                                 // to this subgroup's AvgR.
-                                UclPointsR.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), CoefB3[WatchNumber - 2] * subGroup[i].AvgR));
-                                var xRef191 = CoefB4[WatchNumber - 2] * subGroup[i].AvgR;
+                                UclPointsR.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), CoefB4[WatchNumber - 2] * subGroup[i].AvgR));
+                                var xRef191 = CoefB3[WatchNumber - 2] * subGroup[i].AvgR;
                                 LclPointsR.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), xRef191 < 0 ? 0 : xRef191));
                                 double xRef192 = UclPointsR[0].Y;
                                 double xRef193 = (xRef192 - CentralPointsR[0].Y) * 2 / 3;

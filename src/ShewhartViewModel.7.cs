@@ -328,7 +328,7 @@ namespace ShewhartControlCards
                 //4.Кол-во подгрупп
                 _passCart.Add(new PassportCart { PassportKey = Resources.PassportKey_SubgroupValue, PassportValue = SubGroupValue.ToString(CultureInfo.InvariantCulture) });
                 //5.Ввод данных
-                _passCart.Add(new PassportCart { PassportKey = Resources.PassportKey_InputMode, PassportValue = ProjectPath.Equals("") ? Resources.PassportValue_Input_Manually : Resources.PassportValue_Input_ImportChromatec });
+                _passCart.Add(new PassportCart { PassportKey = Resources.PassportKey_InputMode, PassportValue = ProjectPath.Equals("") ? Resources.PassportValue_Input_Manually : Resources.PassportValue_Input_ImportRennodex });
                 //6.Путь к проекту
                 _passCart.Add(new PassportCart { PassportKey = Resources.PassportKey_ProjectPath, PassportValue = ProjectPath });
                 //7.Статус Карты

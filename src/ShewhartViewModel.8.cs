@@ -4,14 +4,11 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using OxyPlot;
-using ShewhartControlCards.ExportXml;
 using OxyPlot;
 using ShewhartControlCards.HelperClasses;
 using ShewhartControlCards.ManualInput;
 using ShewhartControlCards.ShowCriterion;
-using ShewhartControlCards.GraphOptions;
 using ShewhartControlCards.Properties;
-using PointHelper = ShewhartControlCards.ExportXml.PointHelper;
 using Peak = Rennodex.Chromatogram.Model.Peak;
 
 namespace ShewhartControlCards

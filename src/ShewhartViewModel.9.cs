@@ -12,7 +12,7 @@ using System.Windows;
 using System.Xml.Linq;
 using ShewhartControlCards.HelperClasses;
 using ShewhartControlCards.ManualInput;
-using Chromatec.Chromatogram.Model;
+using Rennodex.Chromatogram.Model;
 
 namespace ShewhartControlCards
 {
@@ -528,7 +528,7 @@ namespace ShewhartControlCards
                 if (ShowReportPreviewProp)
                     ReportUrl = filePath;
                 else
-                    Process.Start(filePath, "");
+                    Process.Start(new ProcessStartInfo(filePath) { UseShellExecute = true });
             }
             catch (Exception ex)
                 {
@@ -617,7 +617,7 @@ namespace ShewhartControlCards
                 var zeroMu = new XElement("ZeroMu", ZeroMu);
                 rType.Add(zeroMu);
                 standartVal.Add(rType);
-                var dataCol = new XElement("DataColection", DataCollection);
+                var dataCol = new XElement("DataCollection", DataCollection);
                 standartVal.Add(dataCol);
                 typecart.Add(standartVal);
                 var chroms = new XElement("Chromatograms");
