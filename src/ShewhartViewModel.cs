@@ -6,7 +6,10 @@ namespace ShewhartControlCards
     using OxyPlot.Series;
     using ShewhartControlCards.HelperClasses;
     using System;
+    using System.Collections.Generic;
+    using System.Collections.ObjectModel;
     using System.Linq;
+    using System.Reflection;
     using ShewhartControlCards.Properties;
 
     /// <summary>
@@ -14,6 +17,886 @@ namespace ShewhartControlCards
     /// </summary>
     public partial class ShewhartViewModel : PropertyChangedBaseClass
     {
+        #region Fields
+        private string _titleName;
+        private int _indexComponent;
+        private int _indexPeriod;
+        private int _countPeriod;
+        private int _subGroupValue;
+        private int _watchNumber;
+        private int _analysedWatchNumber;
+        private bool _allSelected;
+        private bool _allSelectedUser;
+        private bool _allCriterionSelected;
+        private string _xHeader;
+        private string _rHeader;
+        private string _criterionsHeaderX;
+        private string _criterionsHeaderR;
+        private bool _endsOrActive;
+        private string _outputText;
+        private string _resultCart;
+        private System.Windows.Media.Brush _outputColor;
+        private int _xSpanRow;
+        private int _rSpanRow;
+        private int _rGridRow;
+        private System.Windows.Visibility _xPlotVisibility;
+        private System.Windows.Visibility _rPlotVisibility;
+        private int _selectedSubGroup;
+        private string _measurementUnit;
+        private bool _isEnabledNewComponent;
+        private string _logText;
+        private int _selectedTab;
+        private bool _isAllSelectChromatogram;
+        private bool _isIndividualSelectChromatogram;
+        private string _insufficientData;
+        private string _reportUrl;
+        private string[] _args;
+        private int _logCount;
+        private int _oldTypeCart;
+        private List<string> _outputKey;
+        private List<string> _outputValue;
+        private ObservableCollection<PeriodsCard> _periodCollection;
+        private ObservableCollection<Peaks> _allPeaksCollections;
+        private ObservableCollection<Rennodex.Chromatogram.Model.Chromatogram> _allChromatogramsProject;
+        private ObservableCollection<Peaks> _checkedComponentCollection;
+        private ObservableCollection<string> _selectedComponents;
+        private ObservableCollection<string> _checkedUser;
+        private ObservableCollection<Operator> _operatorsList;
+        private ObservableCollection<PassportCart> _passCart;
+        private ObservableCollection<PassportCart> _outputCart;
+        private ObservableCollection<CardTable> _periodComponentCollection;
+        private ObservableCollection<ViewComponent> _viewComponentsCollection;
+        private ObservableCollection<string> _userFilterList;
+        private ObservableCollection<string> _sampleNameFilterList;
+        private ObservableCollection<string> _samplePlaceFilterList;
+        private ObservableCollection<string> _methodFilterList;
+        private ObservableCollection<CheckedCriterion> _criterions;
+        private ObservableCollection<System.Windows.Controls.DataGridColumn> _dataGridColumns;
+        private ObservableCollection<SubGroup> _subGroups;
+        private List<string> _methodListDisplay;
+        private PlotModel _oxyPlotModelX;
+        private PlotModel _oxyPlotModelR;
+        private bool _manualInput;
+        private string _projectPath;
+        private int _typeCartId;
+        private ValueImport _importValue;
+        private bool _cartX;
+        private bool _cartR;
+        private bool _notLimit;
+        private int _deviation;
+        private bool _considerProcess;
+        private double _ltl;
+        private double _utl;
+        private bool _standartVal;
+        private bool _dataCollection;
+        private double _xType;
+        private double _zeroR;
+        private double _zeroMu;
+        private int _orderGrouping;
+        private int _dataGrouping;
+        private int _methodFilter;
+        private int _sampleFilter;
+        private int _userFilter;
+        private int _placeFilter;
+        private bool _methodFilterCheck;
+        private bool _sampleFilterCheck;
+        private bool _userFilterCheck;
+        private bool _placeFilterCheck;
+        private string _labProp;
+        private bool _showLegendProp;
+        private bool _pointsByDateProp;
+        private int _roundProp;
+        private bool _dateProp;
+        private bool _numberProp;
+        #endregion
+
+        public ShewhartViewModel()
+        {
+            _periodCollection = new ObservableCollection<PeriodsCard>();
+            _periodComponentCollection = new ObservableCollection<CardTable>();
+            _allPeaksCollections = new ObservableCollection<Peaks>();
+            _allChromatogramsProject = new ObservableCollection<Rennodex.Chromatogram.Model.Chromatogram>();
+            _viewComponentsCollection = new ObservableCollection<ViewComponent>();
+            CheckedViewComponent = new ObservableCollection<ViewComponent>();
+            _checkedComponentCollection = new ObservableCollection<Peaks>();
+            _selectedComponents = new ObservableCollection<string>();
+            _checkedUser = new ObservableCollection<string>();
+            _operatorsList = new ObservableCollection<Operator>();
+            _userFilterList = new ObservableCollection<string>();
+            _sampleNameFilterList = new ObservableCollection<string>();
+            _samplePlaceFilterList = new ObservableCollection<string>();
+            _methodFilterList = new ObservableCollection<string>();
+            ChromatogramsFileList = new List<string>();
+            MethodsFileList = new List<string>();
+            MethodList = new List<string>();
+            _dataGridColumns = new ObservableCollection<System.Windows.Controls.DataGridColumn>();
+            _subGroups = new ObservableCollection<SubGroup>();
+            _passCart = new ObservableCollection<PassportCart>();
+            _outputCart = new ObservableCollection<PassportCart>();
+            InputManualComponents = new ObservableCollection<ShewhartControlCards.ManualInput.InputManualComponent>();
+            ReturnManualComponents = new ObservableCollection<ShewhartControlCards.ManualInput.InputManualComponent>();
+            FilteredCheckableChromatograms = new List<Rennodex.Chromatogram.Model.Chromatogram>();
+            SavedFilteredIndividualChroms = new List<string>();
+            // CreateOutput fills rows 0-5 by index.
+            _outputKey = Enumerable.Repeat("", 6).ToList();
+            _outputValue = Enumerable.Repeat("", 6).ToList();
+
+            // Правила 1-8 с теми же IdCriterion, что дают OneCriterion ... EightCriterion (по ним ищет Open).
+            var criterionNames = new[]
+            {
+                Resources.NameCriterion_Criterion1, Resources.NameCriterion_Criterion2,
+                Resources.NameCriterion_Criterion3, Resources.NameCriterion_Criterion4,
+                Resources.NameCriterion_Criterion5, Resources.NameCriterion_Criterion6,
+                Resources.NameCriterion_Criterion7, Resources.NameCriterion_Criterion8
+            };
+            _criterions = new ObservableCollection<CheckedCriterion>();
+            for (int i = 0; i < criterionNames.Length; i++)
+            {
+                _criterions.Add(new CheckedCriterion
+                {
+                    Criterion = new Criterion { IdCriterion = Resources.Txt_Criterion + (i + 1), NameCriterion = criterionNames[i] }
+                });
+            }
+
+            // Названия типов карт в порядке CardType (0-7).
+            _methodListDisplay = new List<string>
+            {
+                Resources.MethodListDisplay_GOST_30536_2013,
+                Resources.MethodListDisplay_GOST_31371_1_2008,
+                Resources.MethodListDisplay_GOST_31371_7_2008,
+                Resources.MethodListDisplay_GOST_R_51698_2000,
+                Resources.MethodListDisplay_Individual_Value,
+                Resources.MethodListDisplay_Median_Magnitude,
+                Resources.MethodListDisplay_Average_Magnitude,
+                Resources.MethodListDisplay_Average_Deviation
+            };
+            TypeCart = new List<string>(_methodListDisplay);
+
+            _oxyPlotModelX = new PlotModel();
+            _oxyPlotModelR = new PlotModel();
+            Points = new ObservableCollection<DataPoint>();
+            CentralPoints = new ObservableCollection<DataPoint>();
+            UclPoints = new ObservableCollection<DataPoint>();
+            LclPoints = new ObservableCollection<DataPoint>();
+            UWarningLine = new ObservableCollection<DataPoint>();
+            LWarningLine = new ObservableCollection<DataPoint>();
+            BZoneUp = new ObservableCollection<DataPoint>();
+            BZoneDown = new ObservableCollection<DataPoint>();
+            PointsR = new ObservableCollection<DataPoint>();
+            CentralPointsR = new ObservableCollection<DataPoint>();
+            UclPointsR = new ObservableCollection<DataPoint>();
+            LclPointsR = new ObservableCollection<DataPoint>();
+            UWarningLineR = new ObservableCollection<DataPoint>();
+            LWarningLineR = new ObservableCollection<DataPoint>();
+            BZoneUpR = new ObservableCollection<DataPoint>();
+            BZoneDownR = new ObservableCollection<DataPoint>();
+
+            // Control chart factors for subgroup size n = 2..25, index n - 2: ISO 7870-2:2013, Table 2 (the
+            // same figures as the ASTM table). CoefA1 is A = 3/sqrt(n), used with given standard values.
+            // CoefA4 is the median chart factor: published values for n = 2..10; for n = 11..25, which the
+            // tables do not give, it is computed the same way, as A2 * sqrt(n * Var(median)) for normal data.
+            Coefd2 = new[]
+            {
+                1.128, 1.693, 2.059, 2.326, 2.534, 2.704, 2.847, 2.970, 3.078, 3.173, 3.258, 3.336,
+                3.407, 3.472, 3.532, 3.588, 3.640, 3.689, 3.735, 3.778, 3.819, 3.858, 3.895, 3.931
+            };
+            CoefD1 = new[]
+            {
+                0, 0, 0, 0, 0, 0.204, 0.388, 0.547, 0.687, 0.811, 0.922, 1.025,
+                1.118, 1.203, 1.282, 1.356, 1.424, 1.487, 1.549, 1.605, 1.659, 1.710, 1.759, 1.806
+            };
+            CoefD2 = new[]
+            {
+                3.686, 4.358, 4.698, 4.918, 5.078, 5.204, 5.306, 5.393, 5.469, 5.535, 5.594, 5.647,
+                5.696, 5.741, 5.782, 5.820, 5.856, 5.891, 5.921, 5.951, 5.979, 6.006, 6.031, 6.056
+            };
+            CoefD3 = new[]
+            {
+                0, 0, 0, 0, 0, 0.076, 0.136, 0.184, 0.223, 0.256, 0.283, 0.307,
+                0.328, 0.347, 0.363, 0.378, 0.391, 0.403, 0.415, 0.425, 0.434, 0.443, 0.451, 0.459
+            };
+            CoefD4 = new[]
+            {
+                3.267, 2.574, 2.282, 2.114, 2.004, 1.924, 1.864, 1.816, 1.777, 1.744, 1.717, 1.693,
+                1.672, 1.653, 1.637, 1.622, 1.608, 1.597, 1.585, 1.575, 1.566, 1.557, 1.548, 1.541
+            };
+            CoefA1 = new[]
+            {
+                2.121, 1.732, 1.500, 1.342, 1.225, 1.134, 1.061, 1.000, 0.949, 0.905, 0.866, 0.832,
+                0.802, 0.775, 0.750, 0.728, 0.707, 0.688, 0.671, 0.655, 0.640, 0.626, 0.612, 0.600
+            };
+            CoefA2 = new[]
+            {
+                1.880, 1.023, 0.729, 0.577, 0.483, 0.419, 0.373, 0.337, 0.308, 0.285, 0.266, 0.249,
+                0.235, 0.223, 0.212, 0.203, 0.194, 0.187, 0.180, 0.173, 0.167, 0.162, 0.157, 0.153
+            };
+            CoefA4 = new[]
+            {
+                1.880, 1.187, 0.796, 0.691, 0.548, 0.508, 0.433, 0.412, 0.362, 0.350, 0.316, 0.307,
+                0.281, 0.276, 0.255, 0.251, 0.235, 0.231, 0.218, 0.215, 0.204, 0.201, 0.192, 0.190
+            };
+            CoefB3 = new[]
+            {
+                0, 0, 0, 0, 0.030, 0.118, 0.185, 0.239, 0.284, 0.321, 0.354, 0.382,
+                0.406, 0.428, 0.448, 0.466, 0.482, 0.497, 0.510, 0.523, 0.534, 0.545, 0.555, 0.565
+            };
+            CoefB4 = new[]
+            {
+                3.267, 2.568, 2.266, 2.089, 1.970, 1.882, 1.815, 1.761, 1.716, 1.679, 1.646, 1.618,
+                1.594, 1.572, 1.552, 1.534, 1.518, 1.503, 1.490, 1.477, 1.466, 1.455, 1.445, 1.435
+            };
+            CoefB5 = new[]
+            {
+                0, 0, 0, 0, 0.029, 0.113, 0.179, 0.232, 0.276, 0.313, 0.346, 0.374,
+                0.399, 0.421, 0.440, 0.458, 0.475, 0.490, 0.504, 0.516, 0.528, 0.539, 0.549, 0.559
+            };
+            CoefB6 = new[]
+            {
+                2.606, 2.276, 2.088, 1.964, 1.874, 1.806, 1.751, 1.707, 1.669, 1.637, 1.610, 1.585,
+                1.563, 1.544, 1.526, 1.511, 1.496, 1.483, 1.470, 1.459, 1.448, 1.438, 1.429, 1.420
+            };
+
+            _typeCartId = -1;
+            _watchNumber = 2;
+            _analysedWatchNumber = 10;
+            _methodFilter = -1;
+            _sampleFilter = -1;
+            _userFilter = -1;
+            _placeFilter = -1;
+            _projectPath = "";
+            GridLine = LineStyle.Dot;
+            IntervalLengthPlot = 60;
+            _roundProp = 3;
+            _showLegendProp = true;
+            AutoDateProp = true;
+            ShowReportPreviewProp = true;
+            _isEnabledNewComponent = true;
+            Version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            _titleName = Resources.ShewhartViewModel_TitleName + " " + Version;
+
+            HelpShowCommand = new RelayCommand(ShowHelp);
+            OpenChromatogramInAnalyticCommand = new RelayCommand(OpenChromatogramInAnalytic);
+            SelectionProjectCommand = new RelayCommand(SelectionProject);
+            CheckingChromatogramsCommand = new RelayCommand(CheckingChromatograms);
+            ComponentCheckedCommand = new RelayCommand(ComponentCheckedEvent);
+            ComponentUncheckedCommand = new RelayCommand(ComponentUncheckedEvent);
+            CreateNewMethodCommand = new RelayCommand(CreateNewMethod);
+            AddPeriodCommand = new RelayCommand(AddPeriod);
+            DeletePeriodCommand = new RelayCommand(DeletePeriod);
+            RefreshComand = new RelayCommand(Refresh);
+            SaveCommand = new RelayCommand(Save);
+            OpenCommand = new RelayCommand(Open);
+            SelectionComponentCommand = new RelayCommand(HandleSelectionComponentEvent);
+            SelectionPeriodCommand = new RelayCommand(HandleSelectionPeriodEvent);
+            SelectionTypeCartCommand = new RelayCommand(HandleSelectionTypeCartEvent);
+            SelectionGroupingCommand = new RelayCommand(HandleSelectionGrouping);
+            ConfirmComponentCommand = new RelayCommand(ConfirmComponent);
+            ShowCriterionCommand = new RelayCommand(ShowCriterion);
+            ShowRCriterionCommand = new RelayCommand(ShowRCriterion);
+            NewComponentCommand = new RelayCommand(NewComponent);
+            AddWatchSubGroupCommand = new RelayCommand(AddWatchSubGroup);
+            EditWatchSubGroupCommand = new RelayCommand(EditWatchSubGroup);
+            DeleteWatchSubGroupCommand = new RelayCommand(DeleteWatchSubGroup);
+            GenerateHtmlReportCommand = new RelayCommand(GenerateHtmlReport);
+            ClearLogCommand = new RelayCommand(ClearLog);
+
+            AssociatedFile();
+        }
+
+        #region Properties
+        public ObservableCollection<PeriodsCard> PeriodCollection
+        {
+            get { return _periodCollection; }
+            set
+            {
+                _periodCollection = value;
+                OnPropertyChanged("PeriodCollection");
+            }
+        }
+
+        public ObservableCollection<CardTable> PeriodComponentCollection
+        {
+            get { return _periodComponentCollection; }
+            set
+            {
+                _periodComponentCollection = value;
+                OnPropertyChanged("PeriodComponentCollection");
+            }
+        }
+
+        public ObservableCollection<Peaks> AllPeaksCollections
+        {
+            get { return _allPeaksCollections; }
+            set
+            {
+                _allPeaksCollections = value;
+                OnPropertyChanged("AllPeaksCollections");
+            }
+        }
+
+        public ObservableCollection<ViewComponent> ViewComponentsCollection
+        {
+            get { return _viewComponentsCollection; }
+            set
+            {
+                _viewComponentsCollection = value;
+                OnPropertyChanged("ViewComponentsCollection");
+            }
+        }
+
+        public ObservableCollection<Operator> OperatorsList
+        {
+            get { return _operatorsList; }
+            set
+            {
+                _operatorsList = value;
+                OnPropertyChanged("OperatorsList");
+            }
+        }
+
+        public ObservableCollection<string> UserFilterList
+        {
+            get { return _userFilterList; }
+            set
+            {
+                _userFilterList = value;
+                OnPropertyChanged("UserFilterList");
+            }
+        }
+
+        public ObservableCollection<string> SampleNameFilterList
+        {
+            get { return _sampleNameFilterList; }
+            set
+            {
+                _sampleNameFilterList = value;
+                OnPropertyChanged("SampleNameFilterList");
+            }
+        }
+
+        public ObservableCollection<string> SamplePlaceFilterList
+        {
+            get { return _samplePlaceFilterList; }
+            set
+            {
+                _samplePlaceFilterList = value;
+                OnPropertyChanged("SamplePlaceFilterList");
+            }
+        }
+
+        public ObservableCollection<string> MethodFilterList
+        {
+            get { return _methodFilterList; }
+            set
+            {
+                _methodFilterList = value;
+                OnPropertyChanged("MethodFilterList");
+            }
+        }
+
+        public ObservableCollection<CheckedCriterion> Criterions
+        {
+            get { return _criterions; }
+            set
+            {
+                _criterions = value;
+                OnPropertyChanged("Criterions");
+            }
+        }
+
+        public ObservableCollection<System.Windows.Controls.DataGridColumn> DataGridColumns
+        {
+            get { return _dataGridColumns; }
+            set
+            {
+                _dataGridColumns = value;
+                OnPropertyChanged("DataGridColumns");
+            }
+        }
+
+        public ObservableCollection<SubGroup> SubGroups
+        {
+            get { return _subGroups; }
+            set
+            {
+                _subGroups = value;
+                OnPropertyChanged("SubGroups");
+            }
+        }
+
+        public ObservableCollection<PassportCart> PassCart
+        {
+            get { return _passCart; }
+            set
+            {
+                _passCart = value;
+                OnPropertyChanged("PassCart");
+            }
+        }
+
+        public ObservableCollection<PassportCart> OutputCart
+        {
+            get { return _outputCart; }
+            set
+            {
+                _outputCart = value;
+                OnPropertyChanged("OutputCart");
+            }
+        }
+
+        public List<string> MethodListDisplay
+        {
+            get { return _methodListDisplay; }
+            set
+            {
+                _methodListDisplay = value;
+                OnPropertyChanged("MethodListDisplay");
+            }
+        }
+
+        public PlotModel OxyPlotModelX
+        {
+            get { return _oxyPlotModelX; }
+            set
+            {
+                _oxyPlotModelX = value;
+                OnPropertyChanged("OxyPlotModelX");
+            }
+        }
+
+        public PlotModel OxyPlotModelR
+        {
+            get { return _oxyPlotModelR; }
+            set
+            {
+                _oxyPlotModelR = value;
+                OnPropertyChanged("OxyPlotModelR");
+            }
+        }
+
+        public bool ManualInput
+        {
+            get { return _manualInput; }
+            set
+            {
+                _manualInput = value;
+                OnPropertyChanged("ManualInput");
+            }
+        }
+
+        public string ProjectPath
+        {
+            get { return _projectPath; }
+            set
+            {
+                _projectPath = value;
+                OnPropertyChanged("ProjectPath");
+            }
+        }
+
+        public int TypeCartId
+        {
+            get { return _typeCartId; }
+            set
+            {
+                _typeCartId = value;
+                OnPropertyChanged("TypeCartId");
+            }
+        }
+
+        public ValueImport ImportValue
+        {
+            get { return _importValue; }
+            set
+            {
+                _importValue = value;
+                OnPropertyChanged("ImportValue");
+            }
+        }
+
+        public bool CartX
+        {
+            get { return _cartX; }
+            set
+            {
+                _cartX = value;
+                OnPropertyChanged("CartX");
+            }
+        }
+
+        public bool CartR
+        {
+            get { return _cartR; }
+            set
+            {
+                _cartR = value;
+                OnPropertyChanged("CartR");
+            }
+        }
+
+        public bool NotLimit
+        {
+            get { return _notLimit; }
+            set
+            {
+                _notLimit = value;
+                OnPropertyChanged("NotLimit");
+            }
+        }
+
+        public int Deviation
+        {
+            get { return _deviation; }
+            set
+            {
+                _deviation = value;
+                OnPropertyChanged("Deviation");
+            }
+        }
+
+        public bool ConsiderProcess
+        {
+            get { return _considerProcess; }
+            set
+            {
+                _considerProcess = value;
+                OnPropertyChanged("ConsiderProcess");
+            }
+        }
+
+        public double Ltl
+        {
+            get { return _ltl; }
+            set
+            {
+                _ltl = value;
+                OnPropertyChanged("Ltl");
+            }
+        }
+
+        public double Utl
+        {
+            get { return _utl; }
+            set
+            {
+                _utl = value;
+                OnPropertyChanged("Utl");
+            }
+        }
+
+        public bool StandartVal
+        {
+            get { return _standartVal; }
+            set
+            {
+                _standartVal = value;
+                OnPropertyChanged("StandartVal");
+            }
+        }
+
+        public bool DataCollection
+        {
+            get { return _dataCollection; }
+            set
+            {
+                _dataCollection = value;
+                OnPropertyChanged("DataCollection");
+            }
+        }
+
+        public double XType
+        {
+            get { return _xType; }
+            set
+            {
+                _xType = value;
+                OnPropertyChanged("XType");
+            }
+        }
+
+        public double ZeroR
+        {
+            get { return _zeroR; }
+            set
+            {
+                _zeroR = value;
+                OnPropertyChanged("ZeroR");
+            }
+        }
+
+        public double ZeroMu
+        {
+            get { return _zeroMu; }
+            set
+            {
+                _zeroMu = value;
+                OnPropertyChanged("ZeroMu");
+            }
+        }
+
+        public int OrderGrouping
+        {
+            get { return _orderGrouping; }
+            set
+            {
+                _orderGrouping = value;
+                OnPropertyChanged("OrderGrouping");
+            }
+        }
+
+        public int DataGrouping
+        {
+            get { return _dataGrouping; }
+            set
+            {
+                _dataGrouping = value;
+                OnPropertyChanged("DataGrouping");
+            }
+        }
+
+        public int MethodFilter
+        {
+            get { return _methodFilter; }
+            set
+            {
+                _methodFilter = value;
+                OnPropertyChanged("MethodFilter");
+            }
+        }
+
+        public int SampleFilter
+        {
+            get { return _sampleFilter; }
+            set
+            {
+                _sampleFilter = value;
+                OnPropertyChanged("SampleFilter");
+            }
+        }
+
+        public int UserFilter
+        {
+            get { return _userFilter; }
+            set
+            {
+                _userFilter = value;
+                OnPropertyChanged("UserFilter");
+            }
+        }
+
+        public int PlaceFilter
+        {
+            get { return _placeFilter; }
+            set
+            {
+                _placeFilter = value;
+                OnPropertyChanged("PlaceFilter");
+            }
+        }
+
+        public bool MethodFilterCheck
+        {
+            get { return _methodFilterCheck; }
+            set
+            {
+                _methodFilterCheck = value;
+                OnPropertyChanged("MethodFilterCheck");
+            }
+        }
+
+        public bool SampleFilterCheck
+        {
+            get { return _sampleFilterCheck; }
+            set
+            {
+                _sampleFilterCheck = value;
+                OnPropertyChanged("SampleFilterCheck");
+            }
+        }
+
+        public bool UserFilterCheck
+        {
+            get { return _userFilterCheck; }
+            set
+            {
+                _userFilterCheck = value;
+                OnPropertyChanged("UserFilterCheck");
+            }
+        }
+
+        public bool PlaceFilterCheck
+        {
+            get { return _placeFilterCheck; }
+            set
+            {
+                _placeFilterCheck = value;
+                OnPropertyChanged("PlaceFilterCheck");
+            }
+        }
+
+        public string LabProp
+        {
+            get { return _labProp; }
+            set
+            {
+                _labProp = value;
+                OnPropertyChanged("LabProp");
+            }
+        }
+
+        public bool ShowLegendProp
+        {
+            get { return _showLegendProp; }
+            set
+            {
+                _showLegendProp = value;
+                OnPropertyChanged("ShowLegendProp");
+            }
+        }
+
+        public bool PointsByDateProp
+        {
+            get { return _pointsByDateProp; }
+            set
+            {
+                _pointsByDateProp = value;
+                OnPropertyChanged("PointsByDateProp");
+            }
+        }
+
+        public int RoundProp
+        {
+            get { return _roundProp; }
+            set
+            {
+                _roundProp = value;
+                OnPropertyChanged("RoundProp");
+            }
+        }
+
+        public bool DateProp
+        {
+            get { return _dateProp; }
+            set
+            {
+                _dateProp = value;
+                OnPropertyChanged("DateProp");
+            }
+        }
+
+        public bool NumberProp
+        {
+            get { return _numberProp; }
+            set
+            {
+                _numberProp = value;
+                OnPropertyChanged("NumberProp");
+            }
+        }
+
+        public ObservableCollection<Rennodex.Chromatogram.Model.Chromatogram> AllChromatogramsProject
+        {
+            get { return _allChromatogramsProject; }
+        }
+
+        public ObservableCollection<Peaks> CheckedComponentCollection
+        {
+            get { return _checkedComponentCollection; }
+        }
+
+        public ObservableCollection<string> SelectedComponents
+        {
+            get { return _selectedComponents; }
+        }
+
+        public ObservableCollection<string> CheckedUser
+        {
+            get { return _checkedUser; }
+        }
+
+        public int OldTypeCart
+        {
+            get { return _oldTypeCart; }
+        }
+
+        //Подпись импортируемой величины для паспорта (перед именем компонента)
+        public string GetValueImport
+        {
+            get
+            {
+                switch (ImportValue)
+                {
+                    case ValueImport.GraduirChrom:
+                    case ValueImport.GraduirMet:
+                        return Resources.GetValueImport_Graduirov_Koeff;
+                    case ValueImport.Area:
+                        return Resources.UI_Area + " ";
+                    case ValueImport.Height:
+                        return Resources.UI_Height + " ";
+                    default:
+                        return Resources.GetValueImport_Component_Concentration;
+                }
+            }
+        }
+
+        public ObservableCollection<ViewComponent> CheckedViewComponent { get; set; }
+        public List<string> ChromatogramsFileList { get; set; }
+        public List<string> MethodsFileList { get; set; }
+        public List<string> MethodList { get; set; }
+        public ObservableCollection<ShewhartControlCards.ManualInput.InputManualComponent> InputManualComponents { get; set; }
+        public ObservableCollection<ShewhartControlCards.ManualInput.InputManualComponent> ReturnManualComponents { get; set; }
+        public List<string> TypeCart { get; set; }
+        public ObservableCollection<DataPoint> Points { get; set; }
+        public ObservableCollection<DataPoint> CentralPoints { get; set; }
+        public ObservableCollection<DataPoint> UclPoints { get; set; }
+        public ObservableCollection<DataPoint> LclPoints { get; set; }
+        public ObservableCollection<DataPoint> UWarningLine { get; set; }
+        public ObservableCollection<DataPoint> LWarningLine { get; set; }
+        public ObservableCollection<DataPoint> BZoneUp { get; set; }
+        public ObservableCollection<DataPoint> BZoneDown { get; set; }
+        public ObservableCollection<DataPoint> PointsR { get; set; }
+        public ObservableCollection<DataPoint> CentralPointsR { get; set; }
+        public ObservableCollection<DataPoint> UclPointsR { get; set; }
+        public ObservableCollection<DataPoint> LclPointsR { get; set; }
+        public ObservableCollection<DataPoint> UWarningLineR { get; set; }
+        public ObservableCollection<DataPoint> LWarningLineR { get; set; }
+        public ObservableCollection<DataPoint> BZoneUpR { get; set; }
+        public ObservableCollection<DataPoint> BZoneDownR { get; set; }
+        public LineStyle GridLine { get; set; }
+        public double IntervalLengthPlot { get; set; }
+        public string LegendTitle { get; set; }
+        public string LegendTitleR { get; set; }
+        public double[] Coefd2 { get; set; }
+        public double[] CoefD1 { get; set; }
+        public double[] CoefD2 { get; set; }
+        public double[] CoefD3 { get; set; }
+        public double[] CoefD4 { get; set; }
+        public double[] CoefA1 { get; set; }
+        public double[] CoefA2 { get; set; }
+        public double[] CoefA4 { get; set; }
+        public double[] CoefB3 { get; set; }
+        public double[] CoefB4 { get; set; }
+        public double[] CoefB5 { get; set; }
+        public double[] CoefB6 { get; set; }
+        public string Version { get; set; }
+        public string ImportVal { get; set; }
+        public double WiAvg { get; set; }
+        public double AvgR { get; set; }
+        public int SelectedRangeType { get; set; }
+        public bool ShowReportPreviewProp { get; set; }
+        public bool AutoDateProp { get; set; }
+        public bool IdProp { get; set; }
+        public bool UserProp { get; set; }
+        #endregion
+
+        // Читает имя вида импорта, записанное CreateMethodFile (9.cs), в ImportValue.
+        public void SetImportValue(string value)
+        {
+            ValueImport importValue;
+            if (Enum.TryParse(value, out importValue))
+                ImportValue = importValue;
+        }
+
         #region PlotModelX
         // setup plot model x
         /// <summary>
