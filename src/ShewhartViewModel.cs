@@ -271,6 +271,9 @@ namespace ShewhartControlCards
             AutoDateProp = true;
             ShowReportPreviewProp = true;
             _isEnabledNewComponent = true;
+            _xSpanRow = 1;
+            _rSpanRow = 1;
+            _rGridRow = 1;
             Version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
             _titleName = Resources.ShewhartViewModel_TitleName + " " + Version;
 
