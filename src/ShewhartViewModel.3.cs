@@ -624,13 +624,15 @@ namespace ShewhartControlCards
             }
 
             // The count is read before clearing, so the same number of periods is rebuilt, each
-            // from index 0 upward.
+            // from index 0 upward and appended while IsAddingPeriod is raised.
             int period = PeriodCollection.Count;
             PeriodCollection.Clear();
+            IsAddingPeriod = true;
             for (int d = 0; d < period; d++)
             {
                 CreationPeriod(d, false);
             }
+            IsAddingPeriod = false;
             DrawCard(0, 0);
         }
 
@@ -811,12 +813,14 @@ namespace ShewhartControlCards
                 else
                 {
                     // Project-based files are rebuilt from the project data; only CountPeriod is
-                    // restored from the method file.
+                    // restored from the method file. Each period is appended, as in AddPeriod.
+                    IsAddingPeriod = true;
                     for (int z = 0; z < CountPeriod; z++)
                     {
                         CreationPeriod(z, false);
                         DrawCard(z, 0);
                     }
+                    IsAddingPeriod = false;
                 }
 
             }

@@ -339,11 +339,8 @@ namespace ShewhartControlCards
                             {
                                 Points.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), subGroup[i].XValue));
                                 CentralPoints.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), XType));
-                                // The centre is XType, but the limits are offset from this
-                                // subgroup's AvgX. When the two differ, the band is not centred on
-                                // the centre line.
-                                UclPoints.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), subGroup[i].AvgX + CoefA1[WatchNumber - 2] * ZeroMu));
-                                var xRef100 = subGroup[i].AvgX - CoefA1[WatchNumber - 2] * ZeroMu;
+                                UclPoints.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), XType + CoefA1[WatchNumber - 2] * ZeroMu));
+                                var xRef100 = XType - CoefA1[WatchNumber - 2] * ZeroMu;
                                 LclPoints.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), xRef100 < 0 ? 0 : xRef100));
                                 double xRef101 = UclPoints[0].Y;
                                 double xRef102 = (xRef101 - CentralPoints[0].Y) * 2 / 3;
@@ -446,8 +443,8 @@ namespace ShewhartControlCards
                             {
                                 Points.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), subGroup[i].XValue));
                                 CentralPoints.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), XType));
-                                UclPoints.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), subGroup[i].AvgX + CoefA1[WatchNumber - 2] * ZeroMu));
-                                var xRef152 = subGroup[i].AvgX - CoefA1[WatchNumber - 2] * ZeroMu;
+                                UclPoints.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), XType + CoefA1[WatchNumber - 2] * ZeroMu));
+                                var xRef152 = XType - CoefA1[WatchNumber - 2] * ZeroMu;
                                 LclPoints.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), xRef152 < 0 ? 0 : xRef152));
                                 double xRef153 = UclPoints[0].Y;
                                 double xRef154 = (xRef153 - CentralPoints[0].Y) * 2 / 3;
@@ -496,8 +493,8 @@ namespace ShewhartControlCards
                                     CentralPoints.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), PeriodCollection[0].CardComponents[indexComponent].SubgroupCollection[i].AvgX));
                                 else
                                     CentralPoints.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), subGroup[i].AvgX));
-                                UclPoints.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), subGroup[i].AvgX + CoefA2[WatchNumber - 2] * subGroup[i].AvgR));
-                                var xRef178 = subGroup[i].AvgX - CoefA2[WatchNumber - 2] * subGroup[i].AvgR;
+                                UclPoints.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), subGroup[i].AvgX + CoefA3[WatchNumber - 2] * subGroup[i].AvgR));
+                                var xRef178 = subGroup[i].AvgX - CoefA3[WatchNumber - 2] * subGroup[i].AvgR;
                                 LclPoints.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), xRef178 < 0 ? 0 : xRef178));
                                 double xRef179 = UclPoints[0].Y;
                                 double xRef180 = (xRef179 - CentralPoints[0].Y) * 2 / 3;

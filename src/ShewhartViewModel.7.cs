@@ -80,9 +80,9 @@ namespace ShewhartControlCards
                 //для X
                 if (UclPoints.Count > 0 && CartX)
                 {
-                    // For Shewhart cards the value tested against the X limits is RValue; for
+                    // For Shewhart and Q cards the value tested against the X limits is RValue; for
                     // every other type it is XValue.
-                    if (TypeCartId == (int)CardType.Shewhart)
+                    if (TypeCartId == (int)CardType.Shewhart || TypeCartId == (int)CardType.Q)
                     {
                         // A warning note needs the value above the warning line but not above the
                         // action limit, so a point beyond the action limit gets only the action

@@ -74,10 +74,10 @@ namespace ShewhartControlCards
         /// <param name="indexComponent">Позиция в компоненте</param>
         private List<int> DetectedBeyondPoints(int indexPeriod, int indexComponent)
         {
-            // Type 0 checks the range values and every other type checks the means. Both are
-            // compared with UclPoints and LclPoints.
+            // Types 0 and 3 check the range values, which they plot on the X chart, and every other
+            // type checks the means. Both are compared with UclPoints and LclPoints.
             var points = PeriodCollection[indexPeriod].CardComponents[indexComponent].SubgroupCollection
-                .Select(subGroup => TypeCartId == 0 ? subGroup.RValue : subGroup.XValue).ToList();
+                .Select(subGroup => TypeCartId == 0 || TypeCartId == 3 ? subGroup.RValue : subGroup.XValue).ToList();
 
             var locationPoints = new List<int>();
             for (int i = 0; i < points.Count; i++)

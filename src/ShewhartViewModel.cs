@@ -230,6 +230,11 @@ namespace ShewhartControlCards
                 1.880, 1.023, 0.729, 0.577, 0.483, 0.419, 0.373, 0.337, 0.308, 0.285, 0.266, 0.249,
                 0.235, 0.223, 0.212, 0.203, 0.194, 0.187, 0.180, 0.173, 0.167, 0.162, 0.157, 0.153
             };
+            CoefA3 = new[]
+            {
+                2.659, 1.954, 1.628, 1.427, 1.287, 1.182, 1.099, 1.032, 0.975, 0.927, 0.886, 0.850,
+                0.817, 0.789, 0.763, 0.739, 0.718, 0.698, 0.680, 0.663, 0.647, 0.633, 0.619, 0.606
+            };
             CoefA4 = new[]
             {
                 1.880, 1.187, 0.796, 0.691, 0.548, 0.508, 0.433, 0.412, 0.362, 0.350, 0.316, 0.307,
@@ -876,6 +881,7 @@ namespace ShewhartControlCards
         public double[] CoefD4 { get; set; }
         public double[] CoefA1 { get; set; }
         public double[] CoefA2 { get; set; }
+        public double[] CoefA3 { get; set; }
         public double[] CoefA4 { get; set; }
         public double[] CoefB3 { get; set; }
         public double[] CoefB4 { get; set; }
