@@ -60,7 +60,7 @@ namespace ShewhartControlCards
         /// <summary>
         /// Fills SubGroupValue rows for period indexPeriod of the chart type in TypeCartId. Each
         /// checked component is processed in turn, and the shared collections are cleared first, so
-        /// only the last component's rows survive.
+        /// only the last component's rows survive; they are kept in SubGroups.
         /// </summary>
         private void CreationPeriodWithGraduirKoef(int indexPeriod)
         {
@@ -110,10 +110,10 @@ namespace ShewhartControlCards
 
                 //Создаем лист с пронумерованными подгруппами, разнесенными по X и R
                 var listSubgroupSortedOfNumber = new List<List<GraduirKoefComponent>>();
-                // The coefficient count is taken from the first component only. Every other
-                // component must have at least that many coefficients, or indexing Koeffs[j]
-                // throws. With no components, no subgroups are built.
-                var koeffsCount = componentWithKoefInPeriod.Count > 0 ? componentWithKoefInPeriod.FirstOrDefault().Koeffs.Count : 0;
+                // The coefficient count is the smallest one among the components, so indexing
+                // Koeffs[j] stays in range for every peak. With no components, no subgroups are
+                // built.
+                var koeffsCount = componentWithKoefInPeriod.Count > 0 ? componentWithKoefInPeriod.Min(c => c.Koeffs.Count) : 0;
                 // Regroups by coefficient index. Row j holds coefficient Kj of every peak, so each
                 // chart is built for one coefficient across peaks.
                 for (int j = 0; j < koeffsCount; j++)
@@ -504,7 +504,7 @@ namespace ShewhartControlCards
                     }
                 }
             }
-            
+            SubGroups = subGroupValue;
         }
     }
 }

@@ -421,9 +421,12 @@ namespace ShewhartControlCards
                             var startPeriod = indexPeriod * SubGroupValue;
                             var count = interval - startPeriod < SubGroupValue ? interval - startPeriod : SubGroupValue;
 
+                            // The previous subgroup's value, kept from pass to pass for the moving range;
+                            // a later period starts from the last subgroup of the one before.
+                            var prevSubgroup = startPeriod > 0 ? collectionSubgroups[startPeriod - 1].ListSubgroup.First() : null;
+                            double sPrevRank = prevSubgroup == null ? 0 : (((DeltaValue)prevSubgroup.PeakData.Concentration).Value * prevSubgroup.ChromatogramData.Sample.Volume.Value) / prevSubgroup.PeakData.Calculation.Area;
                             for (int i = indexPeriod * SubGroupValue; i < interval; i++)
                             {
-                                double sPrevRank = 0;
                                 double v = collectionSubgroups[i].ListSubgroup.First().ChromatogramData.Sample.Volume.Value;
 
                                 // The coefficient formula uses the first peak of each subgroup.
@@ -445,15 +448,16 @@ namespace ShewhartControlCards
                                     // series has no predecessor and gets 0.
                                     var szValue = i == 0 ? 0 : Math.Abs(collectionSubgroups[i - 1].ListSubgroup.First().PeakData.Calculation.Concentration.Value - collectionSubgroups[i].ListSubgroup.First().PeakData.Calculation.Concentration.Value);
                                     szsum += szValue;
-                                    szListR.Add(sum);
+                                    szListR.Add(szValue);
                                 }
                                 else
                                 {
                                     sum += sArea;
                                     var szValue = i == 0 ? 0 : Math.Abs(sPrevRank - sArea);
                                     szsum += szValue;
-                                    szListR.Add(sum);
+                                    szListR.Add(szValue);
                                 }
+                                sPrevRank = sArea;
                             }
 
                             int j1 = 1;

@@ -200,7 +200,7 @@ namespace ShewhartControlCards
                                 var lim0 = CoefD1[0] * ZeroMu;
                                 // The lower R limit is drawn at zero whenever CoefD1[0] * ZeroMu
                                 // is zero or less.
-                                LclPointsR.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), lim0 <= 0 ? 0 : xRef23));
+                                LclPointsR.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), lim0 <= 0 ? 0 : lim0));
                                 double xRef36 = UclPointsR[0].Y;
                                 double xRef37 = (xRef36 - CentralPointsR[0].Y) * 2 / 3;
                                 double xRef38 = xRef37 + CentralPointsR[0].Y;
@@ -359,9 +359,7 @@ namespace ShewhartControlCards
                                 double xRef112 = xRef110 - (xRef111 - LclPoints[0].Y) * 1 / 3;
                                 BZoneDown.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), xRef112));
 
-                                // In this branch the R points always use the sequence number as x,
-                                // even when plotting by date is selected.
-                                PointsR.Add(new DataPoint((i + 1), subGroup[i].RValue));
+                                PointsR.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), subGroup[i].RValue));
                                 // The R centre and UCL are both scaled from ZeroMu, using the
                                 // Coefd2 and CoefD2 rows for this subgroup size.
                                 CentralPointsR.Add(new DataPoint(!PointsByDateProp ? (i + 1) : DateTimeAxis.ToDouble(subGroup[i].WatchGroupCollection.First().ChromatogramData.AnalyseDate), Coefd2[WatchNumber - 2] * ZeroMu));

@@ -447,6 +447,8 @@ namespace ShewhartControlCards
                 //Заполняем ключи
                 _outputKey[0] = Resources.CreateOutput_ResearchMethod;
                 _outputKey[1] = Resources.CreateOutput_BeyondLimitPoints;
+                // Slots 3 and 4 are filled only in some of the cases below, so they start empty.
+                _outputKey[3] = _outputValue[3] = _outputKey[4] = _outputValue[4] = "";
                 //Заполняем Значения
                 _outputValue[1] = findedBeyondPoints.Count > 0 ? Resources.CreateOutput_Founded + findedBeyondPoints.Count + Resources.CreateOutput_PointsInSubgroup + strPoints + Resources.CreateOutput_BeyondLimitAction : Resources.CreateOutput_NotFound;
 
@@ -493,8 +495,8 @@ namespace ShewhartControlCards
                         // triggered keeps the conclusion green.
                         if (findedBeyondPoints.Count == 1 && SubGroupValue <= 20 && listX.Count==0 && listR.Count == 0)
                         {
-                            // Slot 4 is filled only in this tolerated case; otherwise it keeps
-                            // whatever it held before.
+                            // Slot 4 is filled only in this tolerated case; otherwise it stays
+                            // empty.
                             _outputKey[4] = "";
                             _outputValue[4] = "Удовлетворяет критерию допуска одного выброса на каждые 20 точек карты.";
                             OutputColor = new SolidColorBrush(Colors.Green);

@@ -465,11 +465,11 @@ namespace ShewhartControlCards
                 var decreasingPoint = new List<int>();
                 for (int j = i; j < i + 6; j++)
                 {
-                    // Only index 0 is compared with the next point. Every other index is compared
-                    // with the previous one, so a window starting at i > 0 also tests the step
-                    // from i-1. For example, with 1,2,3,4,5,6,7 the window at i=1 counts six
-                    // rises.
-                    if (j == 0)
+                    // The window's first point is compared with the next one, every other point
+                    // with the previous one, so the first step counts twice and six points make
+                    // six counts. For example, with 0,1,2,3,4,5,6 the window at i=1 counts six
+                    // rises over 1 to 6.
+                    if (j == i)
                     {
                         if (points[j] > points[j + 1])
                         {
@@ -533,10 +533,10 @@ namespace ShewhartControlCards
                 var predicate = false;
                 var isThisTheFirst = true;
 
-                for (int j = i; j < i + 14; j++)
+                for (int j = i; j < i + 13; j++)
                 {
-                    // Each step compares a point with the next one, so the last point cannot start
-                    // a step.
+                    // Each step compares a point with the next one, so fourteen points give
+                    // thirteen steps and the last point cannot start a step.
                     if (j + 1 == points.Count)
                         break;
                     // The first step sets the starting direction. After that, a step is recorded
@@ -572,9 +572,9 @@ namespace ShewhartControlCards
                     }
                 }
 
-                // Fourteen recorded turns are needed. The flagged indices are the starting points
-                // of those steps, not a fixed range.
-                if (upDown.Count == 14)
+                // Thirteen recorded turns, between fourteen points, are needed. The flagged
+                // indices are the starting points of those steps, not a fixed range.
+                if (upDown.Count == 13)
                 {
                     var criterion = new Criterion
                     {
@@ -622,7 +622,7 @@ namespace ShewhartControlCards
                     }
                 }
 
-                if (countPointsAboveAZone == 2 || countPointsBelowAZone == 2)
+                if (countPointsAboveAZone >= 2 || countPointsBelowAZone >= 2)
                 {
                     var point = new List<int>();
                     for (int j = i; j < i + 3; j++)
@@ -676,9 +676,9 @@ namespace ShewhartControlCards
                     }
                 }
 
-                // Exactly four of the five points must lie on the same side. Points on opposite
+                // At least four of the five points must lie on the same side. Points on opposite
                 // sides are not added together.
-                if (countPointsAboveCZone == 4 || countPointsBelowCZone == 4)
+                if (countPointsAboveCZone >= 4 || countPointsBelowCZone >= 4)
                 {
                     var point = new List<int>();
                     for (int j = i; j < i + 5; j++)

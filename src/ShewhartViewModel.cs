@@ -1011,8 +1011,9 @@ namespace ShewhartControlCards
 
             // The value axis is padded by a tenth of the span between the extremes. With max 12
             // and min 8, Step is 0.4 and the axis shows 7.6 to 12.4. If max equals min, Step is 0
-            // and there is no padding. AbsoluteMinimum stops panning below minus one Step.
-            OxyPlotModelX.Axes[1].AbsoluteMinimum = 0d - Step;
+            // and there is no padding. AbsoluteMinimum stops panning below zero, or below the
+            // lowest value when that is negative, minus one Step.
+            OxyPlotModelX.Axes[1].AbsoluteMinimum = Math.Min(0d, min) - Step;
             OxyPlotModelX.Axes[1].Minimum = min - Step;
             OxyPlotModelX.Axes[1].Maximum = max + Step;
 
