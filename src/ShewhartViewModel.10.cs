@@ -102,12 +102,12 @@ namespace ShewhartControlCards
                         XmlNode ltlNode = considerProcess.SelectSingleNode("LTL");
                         if (ltlNode != null)
                         {
-                            Ltl = Convert.ToDouble(ltlNode.InnerText.Replace(".",","));
+                            Ltl = Convert.ToDouble(ltlNode.InnerText.Replace(",", "."), CultureInfo.InvariantCulture);
                         }
                         XmlNode utlNode = considerProcess.SelectSingleNode("UTL");
                         if (utlNode != null)
                         {
-                            Utl = Convert.ToDouble(utlNode.InnerText.Replace(".", ","));
+                            Utl = Convert.ToDouble(utlNode.InnerText.Replace(",", "."), CultureInfo.InvariantCulture);
                         }
                     }
                     XmlNode standartVal = typeCartNode.SelectSingleNode("StandartVal");
@@ -118,7 +118,7 @@ namespace ShewhartControlCards
                         XmlNode xTypeNode = standartVal.SelectSingleNode("XType");
                         if (xTypeNode != null)
                         {
-                            XType = Convert.ToDouble(xTypeNode.InnerText.Replace(".", ","));
+                            XType = Convert.ToDouble(xTypeNode.InnerText.Replace(",", "."), CultureInfo.InvariantCulture);
                         }
                         XmlNode rTypeNode = standartVal.SelectSingleNode("RType");
                         if (rTypeNode != null)
@@ -126,12 +126,12 @@ namespace ShewhartControlCards
                             XmlNode zeroRNode = rTypeNode.SelectSingleNode("ZeroR");
                             if (zeroRNode != null)
                             {
-                                ZeroR = Convert.ToDouble(zeroRNode.InnerText.Replace(".", ","));
+                                ZeroR = Convert.ToDouble(zeroRNode.InnerText.Replace(",", "."), CultureInfo.InvariantCulture);
                             }
                             XmlNode zeroMuNode = rTypeNode.SelectSingleNode("ZeroMu");
                             if (zeroMuNode != null)
                             {
-                                ZeroMu = Convert.ToDouble(zeroMuNode.InnerText.Replace(".", ","));
+                                ZeroMu = Convert.ToDouble(zeroMuNode.InnerText.Replace(",", "."), CultureInfo.InvariantCulture);
                             }
                         }
                         XmlNode dataCollectionNode = standartVal.SelectSingleNode("DataCollection");

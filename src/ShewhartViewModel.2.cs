@@ -669,7 +669,7 @@ namespace ShewhartControlCards
 
                 var appProgramPath = "";
                 // On a 64-bit system the 32-bit registry view under Wow6432Node is read.
-                var registr = Registry.LocalMachine.OpenSubKey((Environment.Is64BitOperatingSystem ? "SOFTWARE\\Wow6432Node\\Rennodex\\Browser" : "SOFTWARE\\Rennodex\\Browser"));
+                using var registr = Registry.LocalMachine.OpenSubKey((Environment.Is64BitOperatingSystem ? "SOFTWARE\\Wow6432Node\\Rennodex\\Browser" : "SOFTWARE\\Rennodex\\Browser"));
                 if (registr != null)
                     appProgramPath = registr.GetValue("AppProgram").ToString();
 
@@ -708,14 +708,14 @@ namespace ShewhartControlCards
                     UseShellExecute = false
                 };
 
-                // When the measurement names a source file, the file of that name inside the
-                // project's .chromatograms folder is opened unless the project path starts with
-                // the source path.
+                // When the measurement names a source file, that file is opened where it lies
+                // inside the project folder; otherwise the file of that name inside the
+                // project's .chromatograms folder is opened.
                 if (!String.IsNullOrEmpty(chrPath))
                 {
                     var chromPath = Path.Combine(ProjectPath, ".chromatograms", chrPath.Substring(chrPath.LastIndexOf("\\") + 1));
                     // Paths are quoted so that spaces in folder names do not split the argument.
-                    startInfo.Arguments = ProjectPath.StartsWith(chrPath) ?
+                    startInfo.Arguments = chrPath.StartsWith(ProjectPath) ?
                         "\"" + chrPath + "\"" :
                         "\"" + chromPath + "\"";
 
@@ -749,7 +749,7 @@ namespace ShewhartControlCards
             var pathAnalytic = "";
             try
             {
-                var registr = Registry.LocalMachine.OpenSubKey((Environment.Is64BitOperatingSystem ? "SOFTWARE\\Wow6432Node\\Rennodex\\Analytic30" : "SOFTWARE\\Rennodex\\Analytic30"));
+                using var registr = Registry.LocalMachine.OpenSubKey((Environment.Is64BitOperatingSystem ? "SOFTWARE\\Wow6432Node\\Rennodex\\Analytic30" : "SOFTWARE\\Rennodex\\Analytic30"));
                 if (pathOrData == true)
                 {
                     if (registr != null)

@@ -118,10 +118,14 @@ namespace ShewhartControlCards
                         {
                             foreach (var chromatogram in chromatograms)
                             {
-                                // Unlike the branch above, a null property result is not checked
-                                // here, so a chromatogram whose properties cannot be read makes
-                                // the whole selection fail and fall through to the outer catch.
+                                // As in the branch above, a chromatogram whose properties cannot be
+                                // read is logged and skipped.
                                 var prop = ChromatogramPackageSerializer.Properties(ProjectPath + "\\" + ".chromatograms" +"\\" + chromatogram);
+                                if (prop == null)
+                                {
+                                    Logger.Write(new Exception("ChromatogramProperty is null: " + ProjectPath + "\\" + ".chromatograms" + "\\" + chromatogram));
+                                    continue;
+                                }
                                 if (prop.Purpose == ChromatogramPurpose.Adjustment)
                                 {
                                     ChromatogramsFileList.Add(chromatogram);
@@ -162,10 +166,11 @@ namespace ShewhartControlCards
             catch (Exception e)
             {
                 Logger.Write(e);
+                MessageBox.Show(e.Message, Resources.TitleMsg_Warning);
             }
-            // The cursor is reset after the try block, so it returns to the arrow even when
-            // loading fails and the exception is only logged.
-            Mouse.OverrideCursor = Cursors.Arrow;
+            // The override is cleared after the try block, so the cursor returns to normal even
+            // when loading fails.
+            Mouse.OverrideCursor = null;
         }
 
         /// <summary>
@@ -216,8 +221,7 @@ namespace ShewhartControlCards
                 }
             }
 
-            // SortByDate sorts only a local copy, so AllPeaksCollections keeps the order in which
-            // peaks were added.
+            // AllPeaksCollections is put in order of analysis date.
             SortByDate();
 
             OperatorsList.Clear();
@@ -304,10 +308,10 @@ namespace ShewhartControlCards
                     SamplePlaceFilterList.Add(peaks.ChromatogramData.Sample.SamplingPlace);               
             }
 
-            // Method names are appended without clearing, so every call while MethodFilterCheck is
-            // false adds MethodList again.
+            // While MethodFilterCheck is false the method names are listed afresh on every call.
             if (!MethodFilterCheck)
             {
+                MethodFilterList.Clear();
                 foreach (var item in MethodList)
                 {
                     MethodFilterList.Add(item);
@@ -442,13 +446,13 @@ namespace ShewhartControlCards
             }
             
             var context = new CheckChromatogramControl { CheckableChromatograms = new ObservableCollection<CheckableChromatogram>(checkableChromatogramCollection) };
-            // The previous choice is cleared only after it was copied into the dialog's ticks, so
-            // it can be restored there.
-            FilteredCheckableChromatograms.Clear();
             CheckChromatogramShower.Show(context, (value) =>
            {
                if (value != null && value == true)
                {
+                   // The previous choice is replaced only on OK; Cancel keeps it and the
+                   // components as they are.
+                   FilteredCheckableChromatograms.Clear();
                    foreach (var chromatogram in context.CheckableChromatograms)
                    {
                        if (chromatogram.IsChecked)
@@ -456,12 +460,9 @@ namespace ShewhartControlCards
                            FilteredCheckableChromatograms.Add(chromatogram.ChromatogramData);
                        }
                    }
+                   CollectAllChromatograms(FilteredCheckableChromatograms);
                }
            });
-
-            // This runs after Show returns; if the dialog was cancelled the list stays empty and
-            // components are rebuilt from no chromatograms.
-            CollectAllChromatograms(FilteredCheckableChromatograms);
         }
 
         public ICommand ComponentCheckedCommand { get; set; }
@@ -489,9 +490,13 @@ namespace ShewhartControlCards
         private void SortByDate()
         {
             var sortList = AllPeaksCollections.ToList();
-            // Sorting by analysis date only reorders the local copy; the sorted result is not
-            // kept.
+            // As in SortByChromatogramNumber, the collection is refilled from the sorted copy.
             sortList.Sort((a, b) => a.ChromatogramData.AnalyseDate.CompareTo(b.ChromatogramData.AnalyseDate));
+            AllPeaksCollections.Clear();
+            foreach (var peaks in sortList)
+            {
+                _allPeaksCollections.Add(peaks);
+            }
         }
 
         private void SortByChromatogramNumber()
@@ -508,17 +513,21 @@ namespace ShewhartControlCards
         }
 
         public bool IsAddingPeriod { get; set; }
-        private void LostDataSaveChanges()
+        private bool LostDataSaveChanges()
         {
             if (OutputCart.Count > 0)
             {
-                // Only Yes saves; No and Cancel both go on and discard the data.
-                if (MessageBox.Show(Resources.Msg_LostData + Resources.Msg_SaveChanges, Resources.Msg_SaveChanges,
-                        MessageBoxButton.YesNoCancel, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                // Only Yes saves; No goes on and discards the data, and Cancel returns false so
+                // the caller stops.
+                var result = MessageBox.Show(Resources.Msg_LostData + Resources.Msg_SaveChanges, Resources.Msg_SaveChanges,
+                        MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
+                if (result == MessageBoxResult.Yes)
                 {
                     Save();
                 }
+                return result != MessageBoxResult.Cancel;
             }
+            return true;
         }
 
         private void ClearGraphics()
@@ -541,7 +550,8 @@ namespace ShewhartControlCards
         /// </summary>
         public void CreateNewMethod()
         {
-            LostDataSaveChanges();
+            if (!LostDataSaveChanges())
+                return;
 
             TitleName = ShewhartControlCards.Properties.Resources.ShewhartViewModel_TitleName + " " + Version;
 
@@ -674,9 +684,8 @@ namespace ShewhartControlCards
 
                         //Save period file
                         var xmlSerializerCollection = new XmlSerializer(typeof(ObservableCollection<PeriodsCard>));
-                        // OpenOrCreate does not truncate, so a longer older _periods.xml left in
-                        // the folder would keep its tail after the new content.
-                        using (var fs = new FileStream(pathFilePeriodCollection, FileMode.OpenOrCreate))
+                        // Create truncates a _periods.xml left in the folder by an earlier save.
+                        using (var fs = new FileStream(pathFilePeriodCollection, FileMode.Create))
                         {
                             xmlSerializerCollection.Serialize(fs, PeriodCollection);
                         }
@@ -698,6 +707,7 @@ namespace ShewhartControlCards
                     catch (Exception e)
                     {
                         Logger.Write(e);
+                        MessageBox.Show(e.Message, Resources.TitleMsg_Warning);
                     }
                 }
             }
@@ -714,7 +724,8 @@ namespace ShewhartControlCards
         /// </summary>
         public void Open()
         {
-            LostDataSaveChanges();
+            if (!LostDataSaveChanges())
+                return;
 
             // AnalyticPath is called twice here; both calls must agree for the start folder to be
             // consistent.
@@ -876,8 +887,8 @@ namespace ShewhartControlCards
             if (ManualInput)
                 return;
 
-            // nPeaks starts as a full copy, so polynomial-calibrated peaks end up in it twice.
-            ObservableCollection<Peaks> nPeaks = new ObservableCollection<Peaks>(AllPeaksCollections);
+            // nPeaks collects the polynomial-calibrated peaks once each.
+            ObservableCollection<Peaks> nPeaks = new ObservableCollection<Peaks>();
             foreach (var peaks in AllPeaksCollections)
             {
                 if (peaks.PeakData.CalibrationFunc.GetType() == typeof(PolynomialCalibrationFunction))
@@ -1000,8 +1011,13 @@ namespace ShewhartControlCards
         private void SortComponents()
         {
             var sortList = PeriodComponentCollection.ToList();
-            // The sorted list is a local copy; PeriodComponentCollection keeps its order.
+            // PeriodComponentCollection is refilled from the sorted copy.
             sortList.Sort((a, b) => a.ComponentName.CompareTo(b.ComponentName));
+            PeriodComponentCollection.Clear();
+            foreach (var component in sortList)
+            {
+                PeriodComponentCollection.Add(component);
+            }
         }
         #endregion
     }

@@ -382,9 +382,8 @@ namespace ShewhartControlCards
                     sw.WriteLine(@"<STYLE>");
 
                     string css;
-                    // Style.css is opened by relative path, so it is resolved against the
-                    // process's current directory.
-                    using (var reader = new StreamReader("Style.css"))
+                    // Style.css lies in the program's folder, whatever the current directory is.
+                    using (var reader = new StreamReader(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Style.css")))
                     {
                         css = reader.ReadToEnd();
                     }
