@@ -46,7 +46,7 @@ namespace ShewhartControlCards
 				// On a 64-bit OS the key is read under Wow6432Node. If the key has no "Language"
 				// value, ToString throws, the exception is logged, and the culture stays
 				// unchanged.
-				RegistryKey parametrsKey = Registry.LocalMachine.OpenSubKey(Environment.Is64BitOperatingSystem
+				using RegistryKey parametrsKey = Registry.LocalMachine.OpenSubKey(Environment.Is64BitOperatingSystem
 					? @"SOFTWARE\Wow6432Node\Rennodex\Panels"
 					: @"SOFTWARE\Rennodex\Panels");
 				string userLang = "";
@@ -85,7 +85,7 @@ namespace ShewhartControlCards
 
 		private void VerticalSplitter_OnMouseLeave(object sender, MouseEventArgs e)
 		{
-			Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow;
+			Mouse.OverrideCursor = null;
 		}
 
 		private void HorizontalSplitter_OnMouseEnter(object sender, MouseEventArgs e)
@@ -95,7 +95,7 @@ namespace ShewhartControlCards
 
 		private void HorizontalSplitter_OnMouseLeave(object sender, MouseEventArgs e)
 		{
-			Mouse.OverrideCursor = Cursors.Arrow;
+			Mouse.OverrideCursor = null;
 		}
 
 		/// <summary>
@@ -153,10 +153,13 @@ namespace ShewhartControlCards
 		{
 			TextBox txt= sender as TextBox ;
 
-			// The text must be an absolute URI; an empty or relative path makes the Uri
-			// constructor throw.
-			webBrowser.Url = new Uri(txt.Text);
-			webBrowser.Refresh();
+			// The browser follows the text only once it is an absolute URI; an empty, partial or
+			// relative path is passed over.
+			if (Uri.TryCreate(txt.Text, UriKind.Absolute, out Uri url))
+			{
+				webBrowser.Url = url;
+				webBrowser.Refresh();
+			}
 		}
 	}
 }

@@ -67,19 +67,15 @@ namespace ShewhartControlCards.HelperClasses
             var obj = sender as DependencyObject;
             if (obj != null)
             {
-                // CanExecute receives the event args, while Execute receives the selected item.
+                // CanExecute and Execute both receive the selected item.
                 var command = obj.GetValue(_property) as ICommand;
+                // SelectionChanged bubbles, so only the bound selector's own event counts, not one
+                // from a selector nested in its items.
+                var selector = e.OriginalSource == sender ? sender as Selector : null;
 
-                if ((command != null) && command.CanExecute(e))
+                if ((command != null) && selector != null && command.CanExecute(selector.SelectedItem))
                 {
-                    // SelectionChanged bubbles, so OriginalSource may be a nested selector rather
-                    // than the sender.
-                    var selector = e.OriginalSource as Selector;
-
-                    if (selector != null)
-                    {
-                        command.Execute(selector.SelectedItem);
-                    }
+                    command.Execute(selector.SelectedItem);
                 }
             }
         }

@@ -34,7 +34,7 @@ namespace ShewhartControlCards.ManualInput
 
         private void CreateColumns(int numColumns)
         {
-            _dgColumns = new ObservableCollection<DataGridColumn>();
+            DgColumns = new ObservableCollection<DataGridColumn>();
             for (var i = 0; i < numColumns; i++)
             {
                 // Column i shows item i of each row's ComponentInputDataList: for i = 0 the header
@@ -50,7 +50,8 @@ namespace ShewhartControlCards.ManualInput
                     }
                 };
 
-                // Adds to the fresh list created above, not to the previous one.
+                // Adds to the fresh list set above, which the view is told of, not to the previous
+                // one.
                 DgColumns.Add(dataGridColumn);
             }
         }
