@@ -421,8 +421,8 @@ namespace ShewhartControlCards
                             var startPeriod = indexPeriod * SubGroupValue;
                             var count = interval - startPeriod < SubGroupValue ? interval - startPeriod : SubGroupValue;
 
-                            // The previous subgroup's value, kept from pass to pass for the moving range;
-                            // a later period starts from the last subgroup of the one before.
+                            // The previous subgroup's value, kept from pass to pass for the moving
+                            // range; a later period starts from the last subgroup of the one before.
                             var prevSubgroup = startPeriod > 0 ? collectionSubgroups[startPeriod - 1].ListSubgroup.First() : null;
                             double sPrevRank = prevSubgroup == null ? 0 : (((DeltaValue)prevSubgroup.PeakData.Concentration).Value * prevSubgroup.ChromatogramData.Sample.Volume.Value) / prevSubgroup.PeakData.Calculation.Area;
                             for (int i = indexPeriod * SubGroupValue; i < interval; i++)
