@@ -898,7 +898,7 @@ namespace ShewhartControlCards
         public bool UserProp { get; set; }
         #endregion
 
-        // Читает имя вида импорта, записанное CreateMethodFile (9.cs), в ImportValue.
+        // Читает имя вида импорта, записанное CreateMethodFile (ShewhartViewModel.ManualInputAndReport.cs), в ImportValue.
         public void SetImportValue(string value)
         {
             ValueImport importValue;
