@@ -31,7 +31,7 @@ namespace ShewhartControlCards
 		{
 			// The UI culture is set before InitializeComponent so that the controls built from
 			// XAML pick up resources in that culture.
-			GelLanguage();			
+			GetLanguage();			
 			SetWindowSize();
 			InitializeComponent();
 			// This replaces the field's initial browser with the one hosted in the XAML, which is
@@ -39,20 +39,20 @@ namespace ShewhartControlCards
 			webBrowser =  WfhSample.Child as WebBrowser;
 		}
 		
-		private void GelLanguage()
+		private void GetLanguage()
 		{
 			try
 			{
 				// On a 64-bit OS the key is read under Wow6432Node. If the key has no "Language"
 				// value, ToString throws, the exception is logged, and the culture stays
 				// unchanged.
-				using RegistryKey parametrsKey = Registry.LocalMachine.OpenSubKey(Environment.Is64BitOperatingSystem
+				using RegistryKey parametersKey = Registry.LocalMachine.OpenSubKey(Environment.Is64BitOperatingSystem
 					? @"SOFTWARE\Wow6432Node\Rennodex\Panels"
 					: @"SOFTWARE\Rennodex\Panels");
 				string userLang = "";
-				if (parametrsKey != null)
+				if (parametersKey != null)
 				{
-					userLang = parametrsKey.GetValue("Language").ToString();
+					userLang = parametersKey.GetValue("Language").ToString();
 				}
 				// Any value other than "rus" selects en-US.
 				Thread.CurrentThread.CurrentUICulture = System.Globalization.CultureInfo.GetCultureInfo(userLang.Equals("rus") ? "ru-RU" : "en-US");

@@ -30,12 +30,12 @@ namespace ShewhartControlCards
         {
             // Parses the saved settings file and applies each element found; a missing element
             // leaves the matching property at its current value.
-            XmlDocument hcotxml = new XmlDocument();
+            XmlDocument xmlDocument = new XmlDocument();
             // With no resolver, DTDs and external entities referenced by the file are not fetched
             // while loading.
-            hcotxml.XmlResolver = null;
-            hcotxml.Load(fileName);
-            XmlNode shewhartNode = hcotxml.SelectSingleNode("/Shewhart");
+            xmlDocument.XmlResolver = null;
+            xmlDocument.Load(fileName);
+            XmlNode shewhartNode = xmlDocument.SelectSingleNode("/Shewhart");
             if (shewhartNode != null)
             {
                 XmlNode projectNode = shewhartNode.SelectSingleNode("Project");
@@ -298,7 +298,7 @@ namespace ShewhartControlCards
             }
             // Runs for both branches, so checked components are always registered in
             // CheckedViewComponent last.
-            ChekingComponentWhenOpen();
+            CheckingComponentWhenOpen();
         }
 
         /// <summary>
@@ -306,7 +306,7 @@ namespace ShewhartControlCards
         /// checked, and project chromatograms whose analysis date matches a saved entry are added
         /// to FilteredCheckableChromatograms.
         /// </summary>
-        private void ChekingComponentWhenOpen()
+        private void CheckingComponentWhenOpen()
         {
             foreach (string chromatogram in SelectedComponents)
             {
@@ -351,8 +351,7 @@ namespace ShewhartControlCards
         {
             try
             {
-                string logsPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Rennodex\Logs\Shewhart\";
-                string dirPath = logsPath;
+                string dirPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Rennodex\Logs\Shewhart\";
                 if (Directory.Exists(dirPath))
                 {
                     string[] allFiles = Directory.GetFiles(dirPath);
@@ -405,7 +404,7 @@ namespace ShewhartControlCards
             get { return "X̅"; }
         }
 
-        public string Nu0
+        public string Mu0
         {
             get { return "μ0"; }
         }

@@ -13,7 +13,6 @@ using OxyPlot;
 using OxyPlot.Axes;
 using OxyPlot.Series;
 using ColorConverter = System.Windows.Media.ColorConverter;
-using Peak = ShewhartControlCards.Peaks;
 using MessageBox = System.Windows.MessageBox;
 using OxyPlot.Annotations;
 using ShewhartControlCards.HelperClasses;
@@ -50,7 +49,7 @@ namespace ShewhartControlCards
                 if (ManualInput)
                 {
                     int t = 0;
-                    foreach (Peak filtPeak in AllPeaksCollections )
+                    foreach (Peaks filtPeak in AllPeaksCollections )
                     {
                         foreach (ViewComponent viewComponent in ViewComponentsCollection.Where(viewComponent => viewComponent.CheckedComponent))
                         {
@@ -85,7 +84,7 @@ namespace ShewhartControlCards
                 }
 
 
-                ObservableCollection<Peak> wacthObservableCollection = new ObservableCollection<Peak>();
+                ObservableCollection<Peaks> watchObservableCollection = new ObservableCollection<Peaks>();
                 ObservableCollection<CollectionSubgroup> collectionSubgroups = new ObservableCollection<CollectionSubgroup>();
                 ObservableCollection<SubGroup> subGroupObservable = new ObservableCollection<SubGroup>();
 
@@ -107,7 +106,7 @@ namespace ShewhartControlCards
                     #region Разделили на субгруппы результаты
 
                     // Фильтрованный лист по компонентам обсуждаемого графика
-                    foreach (Peak peaksData in new ObservableCollection<Peaks>(GetFiltration()))
+                    foreach (Peaks peaksData in new ObservableCollection<Peaks>(GetFiltration()))
                     {
                         // Calibration imports match components by the name carrying the
                         // coefficient, while other imports match by peak name.
@@ -128,7 +127,7 @@ namespace ShewhartControlCards
 
                     }
 
-                    foreach (Peak peaksData in CheckedComponentCollection)
+                    foreach (Peaks peaksData in CheckedComponentCollection)
                     {
                         // NaN and zero concentrations are skipped before grouping, except for
                         // GraduirMet, where the coefficient is charted instead of the
@@ -149,7 +148,7 @@ namespace ShewhartControlCards
                         // The new Peak shares ChromatogramData and PeakData with the source, so
                         // later edits to concentration show through. The coefficient fields are
                         // set only in calibration modes.
-                        wacthObservableCollection.Add(new Peak
+                        watchObservableCollection.Add(new Peaks
                         {
                             ChromatogramData = peaksData.ChromatogramData,
                             PeakData = peaksData.PeakData,
@@ -159,16 +158,16 @@ namespace ShewhartControlCards
 
                         // A subgroup closes as soon as WatchNumber valid peaks are collected. For
                         // example, WatchNumber 2 and 7 valid peaks give 3 subgroups.
-                        if (wacthObservableCollection.Count >= WatchNumber)
+                        if (watchObservableCollection.Count >= WatchNumber)
                         {
-                            collectionSubgroups.Add(new CollectionSubgroup { ListSubgroup = new ObservableCollection<Peak>(wacthObservableCollection) });
-                            wacthObservableCollection.Clear();
+                            collectionSubgroups.Add(new CollectionSubgroup { ListSubgroup = new ObservableCollection<Peaks>(watchObservableCollection) });
+                            watchObservableCollection.Clear();
                         }
                     }
 
                     // Any leftover peaks that do not fill a whole subgroup are discarded, so a
                     // trailing partial subgroup never reaches a chart.
-                    wacthObservableCollection.Clear();
+                    watchObservableCollection.Clear();
                     #endregion
 
                     if (NotLimit)
@@ -189,7 +188,7 @@ namespace ShewhartControlCards
                         List<double> xMiddle = new List<double>();
                         List<double> wi = new List<double>();
                         List<double> previous = new List<double>();
-                        List<double> szListR = new List<double>();
+                        List<double> wiSquares = new List<double>();
                         // Period indexPeriod covers subgroups [indexPeriod * SubGroupValue,
                         // indexPeriod * SubGroupValue + SubGroupValue). For example, SubGroupValue
                         // 20 and indexPeriod 1 give subgroups 20 to 39. If fewer exist, the window
@@ -227,7 +226,7 @@ namespace ShewhartControlCards
                             var wiValue = pastRange * 100 / valueX;
                             wi.Add(wiValue);
                             sum += wiValue * wiValue;
-                            szListR.Add(wiValue * wiValue);
+                            wiSquares.Add(wiValue * wiValue);
                         }
 
                         // The divisor is 2 * SubGroupValue even when the period is cut short. For
@@ -239,10 +238,10 @@ namespace ShewhartControlCards
                             subGroupObservable.Add(new SubGroup
                             {
                                 IdRow = maxValue + 1,
-                                WatchGroupCollection = new ObservableCollection<Peak>(collectionSubgroups[i].ListSubgroup),
+                                WatchGroupCollection = new ObservableCollection<Peaks>(collectionSubgroups[i].ListSubgroup),
                                 XValue = xMiddle[j],
                                 RValue = wi[j],
-                                AvgX = szListR[j],
+                                AvgX = wiSquares[j],
                                 AvgR = previous[j],
                                 CriterionX = new ObservableCollection<Criterion>(),
                                 CriterionR = new ObservableCollection<Criterion>()
@@ -259,7 +258,7 @@ namespace ShewhartControlCards
                         RHeader = "R";
                         double sumX = 0;
                         double sumR = 0;
-                        List<double> szListR = new List<double>();
+                        List<double> listR = new List<double>();
                         int interval;
                         int r = 0;
 
@@ -317,7 +316,7 @@ namespace ShewhartControlCards
                             // For example, 5.0 then 7.5 gives 2.5.
                             var rangeR = w == 0 ? 0 : Math.Abs(collectionSubgroups[w - 1].ListSubgroup.First().PeakData.Calculation.Concentration.Value - collectionSubgroups[w].ListSubgroup.First().PeakData.Calculation.Concentration.Value);
                             sumR += rangeR;
-                            szListR.Add(rangeR);
+                            listR.Add(rangeR);
                         }
 
                         if (PeriodCollection.Count == 0)
@@ -331,9 +330,9 @@ namespace ShewhartControlCards
                                 subGroupObservable.Add(new SubGroup
                                 {
                                     IdRow = j,
-                                    WatchGroupCollection = new ObservableCollection<Peak>(collectionSubgroups[r1].ListSubgroup),
+                                    WatchGroupCollection = new ObservableCollection<Peaks>(collectionSubgroups[r1].ListSubgroup),
                                     XValue = collectionSubgroups[r1].ListSubgroup.First().PeakData.Calculation.Concentration.Value,
-                                    RValue = szListR[r],
+                                    RValue = listR[r],
                                     AvgX = sumX / count,
                                     AvgR = AvgR = sumR / count,
                                     CriterionX = new ObservableCollection<Criterion>(),
@@ -352,9 +351,9 @@ namespace ShewhartControlCards
                                 subGroupObservable.Add(new SubGroup
                                 {
                                     IdRow = j,
-                                    WatchGroupCollection = new ObservableCollection<Peak>(collectionSubgroups[w].ListSubgroup),
+                                    WatchGroupCollection = new ObservableCollection<Peaks>(collectionSubgroups[w].ListSubgroup),
                                     XValue = collectionSubgroups[w].ListSubgroup.First().PeakData.Calculation.Concentration.Value,
-                                    RValue = szListR[r],
+                                    RValue = listR[r],
                                     AvgX = PeriodCollection.First().CardComponents.FirstOrDefault(component => component.ComponentName.Equals(viewComponent.PeaksView.PeakData.Name)).SubgroupCollection.First().AvgX,
                                     AvgR = PeriodCollection.First().CardComponents.FirstOrDefault(component => component.ComponentName.Equals(viewComponent.PeaksView.PeakData.Name)).SubgroupCollection.First().AvgR,
                                     CriterionX = new ObservableCollection<Criterion>(),
@@ -402,8 +401,8 @@ namespace ShewhartControlCards
                             XHeader = "X";
                             RHeader = "R";
                             double sum = 0;
-                            double szsum = 0;
-                            List<double> szListR = new List<double>();
+                            double sumR = 0;
+                            List<double> listR = new List<double>();
                             List<double> areaResults = new List<double>();
                             int interval;
                             int j = 0;
@@ -424,60 +423,59 @@ namespace ShewhartControlCards
                             // The previous subgroup's value, kept from pass to pass for the moving
                             // range; a later period starts from the last subgroup of the one before.
                             var prevSubgroup = startPeriod > 0 ? collectionSubgroups[startPeriod - 1].ListSubgroup.First() : null;
-                            double sPrevRank = prevSubgroup == null ? 0 : (((DeltaValue)prevSubgroup.PeakData.Concentration).Value * prevSubgroup.ChromatogramData.Sample.Volume.Value) / prevSubgroup.PeakData.Calculation.Area;
+                            double previousCoefficient = prevSubgroup == null ? 0 : (prevSubgroup.PeakData.Concentration.Value * prevSubgroup.ChromatogramData.Sample.Volume.Value) / prevSubgroup.PeakData.Calculation.Area;
                             for (int i = indexPeriod * SubGroupValue; i < interval; i++)
                             {
-                                double v = collectionSubgroups[i].ListSubgroup.First().ChromatogramData.Sample.Volume.Value;
+                                double volume = collectionSubgroups[i].ListSubgroup.First().ChromatogramData.Sample.Volume.Value;
 
                                 // The coefficient formula uses the first peak of each subgroup.
-                                var v1 = ((DeltaValue)collectionSubgroups[i].ListSubgroup.First().PeakData.Concentration).Value;
-                                var v2 = collectionSubgroups[i].ListSubgroup.First().PeakData.Calculation.Area;
+                                var concentration = collectionSubgroups[i].ListSubgroup.First().PeakData.Concentration.Value;
+                                var area = collectionSubgroups[i].ListSubgroup.First().PeakData.Calculation.Area;
 
                                 var degree = collectionSubgroups[i].ListSubgroup.First().Degree;
 
                                 // This value is concentration times sample volume divided by peak
-                                // area. The cast requires PeakData.Concentration to be a
-                                // DeltaValue, and a zero area yields infinity.
-                                double sArea = (v1 * v) / v2;
+                                // area; a zero area yields infinity.
+                                double coefficient = (concentration * volume) / area;
 
-                                areaResults.Add(sArea);
+                                areaResults.Add(coefficient);
                                 if (ManualInput)
                                 {
                                     sum += collectionSubgroups[i].ListSubgroup.First().PeakData.Calculation.Concentration.Value;
                                     // Neighbouring moving range: the first subgroup of the whole
                                     // series has no predecessor and gets 0.
-                                    var szValue = i == 0 ? 0 : Math.Abs(collectionSubgroups[i - 1].ListSubgroup.First().PeakData.Calculation.Concentration.Value - collectionSubgroups[i].ListSubgroup.First().PeakData.Calculation.Concentration.Value);
-                                    szsum += szValue;
-                                    szListR.Add(szValue);
+                                    var valueR = i == 0 ? 0 : Math.Abs(collectionSubgroups[i - 1].ListSubgroup.First().PeakData.Calculation.Concentration.Value - collectionSubgroups[i].ListSubgroup.First().PeakData.Calculation.Concentration.Value);
+                                    sumR += valueR;
+                                    listR.Add(valueR);
                                 }
                                 else
                                 {
-                                    sum += sArea;
-                                    var szValue = i == 0 ? 0 : Math.Abs(sPrevRank - sArea);
-                                    szsum += szValue;
-                                    szListR.Add(szValue);
+                                    sum += coefficient;
+                                    var valueR = i == 0 ? 0 : Math.Abs(previousCoefficient - coefficient);
+                                    sumR += valueR;
+                                    listR.Add(valueR);
                                 }
-                                sPrevRank = sArea;
+                                previousCoefficient = coefficient;
                             }
 
-                            int j1 = 1;
+                            int idRow = 1;
                             for (int i = indexPeriod * SubGroupValue; i < interval; i++)
                             {
-                                int count1 = i - (indexPeriod * SubGroupValue);
+                                int indexInPeriod = i - (indexPeriod * SubGroupValue);
 
                                 subGroupObservable.Add(new SubGroup
                                 {
-                                    IdRow = j1,
-                                    WatchGroupCollection = new ObservableCollection<Peak>(collectionSubgroups[i].ListSubgroup),
-                                    XValue = areaResults[count1],
-                                    RValue = szListR[j],
+                                    IdRow = idRow,
+                                    WatchGroupCollection = new ObservableCollection<Peaks>(collectionSubgroups[i].ListSubgroup),
+                                    XValue = areaResults[indexInPeriod],
+                                    RValue = listR[j],
                                     AvgX = sum / count,
-                                    AvgR = AvgR = szsum / count,
+                                    AvgR = AvgR = sumR / count,
                                     CriterionX = new ObservableCollection<Criterion>(),
                                     CriterionR = new ObservableCollection<Criterion>()
                                 });
                                 j++;
-                                j1++;
+                                idRow++;
                             }
                         }
 
@@ -486,8 +484,8 @@ namespace ShewhartControlCards
                             XHeader = Xavg;
                             RHeader = Rm;
                             double sum = 0;
-                            double szsum = 0;
-                            List<double> szListR = new List<double>();
+                            double sumR = 0;
+                            List<double> listR = new List<double>();
                             int interval;
                             int j = 0;
                             if (collectionSubgroups.Count >= indexPeriod * SubGroupValue + SubGroupValue)
@@ -509,27 +507,27 @@ namespace ShewhartControlCards
                                 sum += collectionSubgroups[i].ListSubgroup.First().GraduirKoef;
                                 // Moving range of the calibration coefficient between neighbouring
                                 // subgroups' first peaks.
-                                var szValue = i == 0 ? 0 : Math.Abs(collectionSubgroups[i - 1].ListSubgroup.First().GraduirKoef - collectionSubgroups[i].ListSubgroup.First().GraduirKoef);
-                                szsum += szValue;
-                                szListR.Add(szValue);
+                                var valueR = i == 0 ? 0 : Math.Abs(collectionSubgroups[i - 1].ListSubgroup.First().GraduirKoef - collectionSubgroups[i].ListSubgroup.First().GraduirKoef);
+                                sumR += valueR;
+                                listR.Add(valueR);
                             }
 
-                            int j1 = 1;
+                            int idRow = 1;
                             for (int i = indexPeriod * SubGroupValue; i < interval; i++)
                             {
                                 subGroupObservable.Add(new SubGroup
                                 {
-                                    IdRow = j1,
-                                    WatchGroupCollection = new ObservableCollection<Peak>(collectionSubgroups[i].ListSubgroup),
+                                    IdRow = idRow,
+                                    WatchGroupCollection = new ObservableCollection<Peaks>(collectionSubgroups[i].ListSubgroup),
                                     XValue = collectionSubgroups[i].ListSubgroup.First().GraduirKoef,
-                                    RValue = szListR[j],
+                                    RValue = listR[j],
                                     AvgX = sum/count,
-                                    AvgR = AvgR = szsum/count,
+                                    AvgR = AvgR = sumR/count,
                                     CriterionX = new ObservableCollection<Criterion>(),
                                     CriterionR = new ObservableCollection<Criterion>()
                                 });
                                 j++;
-                                j1++;
+                                idRow++;
                             }
                         }
                     }
@@ -542,8 +540,8 @@ namespace ShewhartControlCards
                             XHeader = Xavg;
                             RHeader = Rm;
                             double sum = 0;
-                            double szsum = 0;
-                            List<double> szListR = new List<double>();
+                            double sumR = 0;
+                            List<double> listR = new List<double>();
                             int interval;
                             int j = 0;
                             if (collectionSubgroups.Count >= indexPeriod * SubGroupValue + SubGroupValue)
@@ -564,27 +562,27 @@ namespace ShewhartControlCards
                             for (int i = indexPeriod * SubGroupValue; i < interval; i++)
                             {
                                 sum += collectionSubgroups[i].ListSubgroup.First().GraduirKoef;
-                                var szValue = i == 0 ? 0 : Math.Abs(collectionSubgroups[i - 1].ListSubgroup.First().GraduirKoef - collectionSubgroups[i].ListSubgroup.First().GraduirKoef);
-                                szsum += szValue;
-                                szListR.Add(szValue);
+                                var valueR = i == 0 ? 0 : Math.Abs(collectionSubgroups[i - 1].ListSubgroup.First().GraduirKoef - collectionSubgroups[i].ListSubgroup.First().GraduirKoef);
+                                sumR += valueR;
+                                listR.Add(valueR);
                             }
 
-                            int j1 = 1;
+                            int idRow = 1;
                             for (int i = indexPeriod * SubGroupValue; i < interval; i++)
                             {
                                 subGroupObservable.Add(new SubGroup
                                 {
-                                    IdRow = j1,
-                                    WatchGroupCollection = new ObservableCollection<Peak>(collectionSubgroups[i].ListSubgroup),
+                                    IdRow = idRow,
+                                    WatchGroupCollection = new ObservableCollection<Peaks>(collectionSubgroups[i].ListSubgroup),
                                     XValue = collectionSubgroups[i].ListSubgroup.First().GraduirKoef,
-                                    RValue = szListR[j],
+                                    RValue = listR[j],
                                     AvgX = sum/count,
-                                    AvgR = AvgR = szsum/count,
+                                    AvgR = AvgR = sumR/count,
                                     CriterionX = new ObservableCollection<Criterion>(),
                                     CriterionR = new ObservableCollection<Criterion>()
                                 });
                                 j++;
-                                j1++;
+                                idRow++;
                             }
                         }
                         else if (ImportValue == ValueImport.Area || ImportValue == ValueImport.Height)
@@ -592,8 +590,8 @@ namespace ShewhartControlCards
                             XHeader = Xavg;
                             RHeader = Rm;
                             double sum = 0;
-                            double szsum = 0;
-                            List<double> szListR = new List<double>();
+                            double sumR = 0;
+                            List<double> listR = new List<double>();
                             int interval;
                             int j = 0;
                             if (collectionSubgroups.Count >= indexPeriod * SubGroupValue + SubGroupValue)
@@ -617,29 +615,29 @@ namespace ShewhartControlCards
                                 sum += ImportValue == ValueImport.Area ? collectionSubgroups[i].ListSubgroup.First().PeakData.Calculation.Area : collectionSubgroups[i].ListSubgroup.First().PeakData.Calculation.Height;
                                 // The previous subgroup may lie in the prior period, so the first
                                 // row of a later period still has a range.
-                                var szValue = i == 0 ? 0 : ImportValue == ValueImport.Area
+                                var valueR = i == 0 ? 0 : ImportValue == ValueImport.Area
                                     ? Math.Abs(collectionSubgroups[i - 1].ListSubgroup.First().PeakData.Calculation.Area - collectionSubgroups[i].ListSubgroup.First().PeakData.Calculation.Area)
                                     : Math.Abs(collectionSubgroups[i - 1].ListSubgroup.First().PeakData.Calculation.Height - collectionSubgroups[i].ListSubgroup.First().PeakData.Calculation.Height);
-                                szsum += szValue;
-                                szListR.Add(szValue);
+                                sumR += valueR;
+                                listR.Add(valueR);
                             }
 
-                            int j1 = 1;
+                            int idRow = 1;
                             for (int i = indexPeriod * SubGroupValue; i < interval; i++)
                             {
                                 subGroupObservable.Add(new SubGroup
                                 {
-                                    IdRow = j1,
-                                    WatchGroupCollection = new ObservableCollection<Peak>(collectionSubgroups[i].ListSubgroup),
+                                    IdRow = idRow,
+                                    WatchGroupCollection = new ObservableCollection<Peaks>(collectionSubgroups[i].ListSubgroup),
                                     XValue = ImportValue == ValueImport.Area ? collectionSubgroups[i].ListSubgroup.First().PeakData.Calculation.Area : collectionSubgroups[i].ListSubgroup.First().PeakData.Calculation.Height,
-                                    RValue = szListR[j],
+                                    RValue = listR[j],
                                     AvgX = sum/count,
-                                    AvgR = AvgR = szsum/count,
+                                    AvgR = AvgR = sumR/count,
                                     CriterionX = new ObservableCollection<Criterion>(),
                                     CriterionR = new ObservableCollection<Criterion>()
                                 });
                                 j++;
-                                j1++;
+                                idRow++;
                             }
                         }
                         else
@@ -647,8 +645,8 @@ namespace ShewhartControlCards
                             XHeader = Xavg;
                             RHeader = Rm;
                             double sum = 0;
-                            double szsum = 0;
-                            List<double> szListR = new List<double>();
+                            double sumR = 0;
+                            List<double> listR = new List<double>();
                             int interval;
                             int j = 0;
                             if (collectionSubgroups.Count >= indexPeriod * SubGroupValue + SubGroupValue)
@@ -679,27 +677,27 @@ namespace ShewhartControlCards
                                 }
 
                                 sum += collectionSubgroups[i].ListSubgroup.First().PeakData.Calculation.Concentration.Value;
-                                var szValue = i == 0 ? 0 : Math.Abs(collectionSubgroups[i - 1].ListSubgroup.First().PeakData.Calculation.Concentration.Value - collectionSubgroups[i].ListSubgroup.First().PeakData.Calculation.Concentration.Value);
-                                szsum += szValue;
-                                szListR.Add(szValue);
+                                var valueR = i == 0 ? 0 : Math.Abs(collectionSubgroups[i - 1].ListSubgroup.First().PeakData.Calculation.Concentration.Value - collectionSubgroups[i].ListSubgroup.First().PeakData.Calculation.Concentration.Value);
+                                sumR += valueR;
+                                listR.Add(valueR);
                             }
 
-                            int j1 = 1;
+                            int idRow = 1;
                             for (int i = indexPeriod * SubGroupValue; i < interval; i++)
                             {
                                 subGroupObservable.Add(new SubGroup
                                 {
-                                    IdRow = j1,
-                                    WatchGroupCollection = new ObservableCollection<Peak>(collectionSubgroups[i].ListSubgroup),
+                                    IdRow = idRow,
+                                    WatchGroupCollection = new ObservableCollection<Peaks>(collectionSubgroups[i].ListSubgroup),
                                     XValue = collectionSubgroups[i].ListSubgroup.First().PeakData.Calculation.Concentration.Value,
-                                    RValue = szListR[j],
+                                    RValue = listR[j],
                                     AvgX = sum/count,
-                                    AvgR = AvgR = szsum/count,
+                                    AvgR = AvgR = sumR/count,
                                     CriterionX = new ObservableCollection<Criterion>(),
                                     CriterionR = new ObservableCollection<Criterion>()
                                 });
                                 j++;
-                                j1++;
+                                idRow++;
                             }
                         }
                     }
@@ -712,14 +710,14 @@ namespace ShewhartControlCards
                             XHeader = Xavg;
                             RHeader = "R";
                             double sum = 0;
-                            double szSum = 0;
-                            double x3sigmaRSum = 0;
+                            double sumR = 0;
+                            double sumX = 0;
 
                             int interval;
                             int s = 0;
-                            List<double> szListR = new List<double>();
+                            List<double> listX = new List<double>();
                             List<double> medianList = new List<double>();
-                            List<double> x3SigmaRList = new List<double>();
+                            List<double> listR = new List<double>();
                             if (collectionSubgroups.Count >= indexPeriod * SubGroupValue + SubGroupValue)
                             {
                                 interval = indexPeriod * SubGroupValue + SubGroupValue;
@@ -743,11 +741,11 @@ namespace ShewhartControlCards
                                 values.Sort();
                                 // The range is max minus min of the sorted values. For example, 3,
                                 // 5, 10 gives 7.
-                                x3SigmaRList.Add(values.Last() - values.First());
+                                listR.Add(values.Last() - values.First());
 
-                                double x3SigmaRsum = 0;
-                                x3SigmaRsum = collectionSubgroups[i].ListSubgroup.Aggregate(x3SigmaRsum, (current, t) => current + (t.GraduirKoef));
-                                szListR.Add(x3SigmaRsum / collectionSubgroups[i].ListSubgroup.Count);
+                                double subgroupSum = 0;
+                                subgroupSum = collectionSubgroups[i].ListSubgroup.Aggregate(subgroupSum, (current, t) => current + (t.GraduirKoef));
+                                listX.Add(subgroupSum / collectionSubgroups[i].ListSubgroup.Count);
 
                                 // Median of the sorted subgroup values: the mean of the two middle
                                 // ones when the count is even. For example, 2, 4, 6, 8 gives 5,
@@ -763,8 +761,8 @@ namespace ShewhartControlCards
                             }
 
                             sum = medianList.Aggregate(sum, (current, t) => current + (t));
-                            szSum = x3SigmaRList.Aggregate(szSum, (current, t) => current + (t));
-                            x3sigmaRSum = szListR.Aggregate(x3sigmaRSum, (current, t) => current + (t));
+                            sumR = listR.Aggregate(sumR, (current, t) => current + (t));
+                            sumX = listX.Aggregate(sumX, (current, t) => current + (t));
 
                             int j = 1;
                             for (int i = indexPeriod * SubGroupValue; i < interval; i++)
@@ -772,15 +770,15 @@ namespace ShewhartControlCards
                                 // With SelectedRangeType 0 the absolute range is charted.
                                 // Otherwise the range is charted as a percent of the mean of the
                                 // subgroup means over the rows in this period.
-                                var rValue = SelectedRangeType == 0 ? x3SigmaRList[s] : x3SigmaRList[s] / (x3sigmaRSum / count) * 100;
+                                var rValue = SelectedRangeType == 0 ? listR[s] : listR[s] / (sumX / count) * 100;
                                 subGroupObservable.Add(new SubGroup
                                 {
                                     IdRow = j,
-                                    WatchGroupCollection = new ObservableCollection<Peak>(collectionSubgroups[i].ListSubgroup),
+                                    WatchGroupCollection = new ObservableCollection<Peaks>(collectionSubgroups[i].ListSubgroup),
                                     XValue = medianList[s],
                                     RValue = rValue,
                                     AvgX = sum/count,
-                                    AvgR = szSum/count,
+                                    AvgR = sumR/count,
                                     CriterionX = new ObservableCollection<Criterion>(),
                                     CriterionR = new ObservableCollection<Criterion>()
                                 });
@@ -794,14 +792,14 @@ namespace ShewhartControlCards
                             XHeader = Xavg;
                             RHeader = "R";
                             double sum = 0;
-                            double szSum = 0;
-                            double x3sigmaRSum = 0;
+                            double sumR = 0;
+                            double sumX = 0;
 
                             int interval;
                             int s = 0;
-                            List<double> szListR = new List<double>();
+                            List<double> listX = new List<double>();
                             List<double> medianList = new List<double>();
-                            List<double> x3SigmaRList = new List<double>();
+                            List<double> listR = new List<double>();
                             if (collectionSubgroups.Count >= indexPeriod * SubGroupValue + SubGroupValue)
                             {
                                 interval = indexPeriod * SubGroupValue + SubGroupValue;
@@ -821,11 +819,11 @@ namespace ShewhartControlCards
                             {
                                 List<double> values = collectionSubgroups[i].ListSubgroup.Select(t => ImportValue == ValueImport.Area ? t.PeakData.Calculation.Area : t.PeakData.Calculation.Height).ToList();
                                 values.Sort();
-                                x3SigmaRList.Add(values.Last() - values.First());
+                                listR.Add(values.Last() - values.First());
 
-                                double x3SigmaRsum = 0;
-                                x3SigmaRsum = collectionSubgroups[i].ListSubgroup.Aggregate(x3SigmaRsum, (current, t) => current + (ImportValue == ValueImport.Area ? t.PeakData.Calculation.Area : t.PeakData.Calculation.Height));
-                                szListR.Add(x3SigmaRsum / collectionSubgroups[i].ListSubgroup.Count);
+                                double subgroupSum = 0;
+                                subgroupSum = collectionSubgroups[i].ListSubgroup.Aggregate(subgroupSum, (current, t) => current + (ImportValue == ValueImport.Area ? t.PeakData.Calculation.Area : t.PeakData.Calculation.Height));
+                                listX.Add(subgroupSum / collectionSubgroups[i].ListSubgroup.Count);
 
                                 if (values.Count % 2 == 0)
                                 {
@@ -838,23 +836,23 @@ namespace ShewhartControlCards
                             }
 
                             sum = medianList.Aggregate(sum, (current, t) => current + (t));
-                            szSum = x3SigmaRList.Aggregate(szSum, (current, t) => current + (t));
-                            x3sigmaRSum = szListR.Aggregate(x3sigmaRSum, (current, t) => current + (t));
+                            sumR = listR.Aggregate(sumR, (current, t) => current + (t));
+                            sumX = listX.Aggregate(sumX, (current, t) => current + (t));
 
                             int j = 1;
                             for (int i = indexPeriod * SubGroupValue; i < interval; i++)
                             {
                                 // Same scale switch as for coefficients, applied to area or
                                 // height.
-                                var rValue = SelectedRangeType == 0 ? x3SigmaRList[s] : x3SigmaRList[s] / (x3sigmaRSum / count) * 100;
+                                var rValue = SelectedRangeType == 0 ? listR[s] : listR[s] / (sumX / count) * 100;
                                 subGroupObservable.Add(new SubGroup
                                 {
                                     IdRow = j,
-                                    WatchGroupCollection = new ObservableCollection<Peak>(collectionSubgroups[i].ListSubgroup),
+                                    WatchGroupCollection = new ObservableCollection<Peaks>(collectionSubgroups[i].ListSubgroup),
                                     XValue = medianList[s],
                                     RValue = rValue,
                                     AvgX = sum/count,
-                                    AvgR = szSum/count,
+                                    AvgR = sumR/count,
                                     CriterionX = new ObservableCollection<Criterion>(),
                                     CriterionR = new ObservableCollection<Criterion>()
                                 });
@@ -868,14 +866,14 @@ namespace ShewhartControlCards
                             XHeader = Xavg;
                             RHeader = "R";
                             double sum = 0;
-                            double szSum = 0;
-                            double x3sigmaRSum = 0;
+                            double sumR = 0;
+                            double sumX = 0;
 
                             int interval;
                             int s = 0;
-                            List<double> szListR = new List<double>();
+                            List<double> listX = new List<double>();
                             List<double> medianList = new List<double>();
-                            List<double> x3SigmaRList = new List<double>();
+                            List<double> listR = new List<double>();
                             if (collectionSubgroups.Count >= indexPeriod * SubGroupValue + SubGroupValue)
                             {
                                 interval = indexPeriod * SubGroupValue + SubGroupValue;
@@ -906,11 +904,11 @@ namespace ShewhartControlCards
                                 // never meets NaN.
                                 List<double> values = collectionSubgroups[i].ListSubgroup.Select(t => t.PeakData.Calculation.Concentration.Value).ToList();
                                 values.Sort();
-                                x3SigmaRList.Add(values.Last() - values.First());
+                                listR.Add(values.Last() - values.First());
 
-                                double x3SigmaRsum = 0;
-                                x3SigmaRsum = collectionSubgroups[i].ListSubgroup.Aggregate(x3SigmaRsum, (current, t) => current + (t.PeakData.Calculation.Concentration.Value));
-                                szListR.Add(x3SigmaRsum / collectionSubgroups[i].ListSubgroup.Count);
+                                double subgroupSum = 0;
+                                subgroupSum = collectionSubgroups[i].ListSubgroup.Aggregate(subgroupSum, (current, t) => current + (t.PeakData.Calculation.Concentration.Value));
+                                listX.Add(subgroupSum / collectionSubgroups[i].ListSubgroup.Count);
 
                                 if (values.Count % 2 == 0)
                                 {
@@ -923,21 +921,21 @@ namespace ShewhartControlCards
                             }
 
                             sum = medianList.Aggregate(sum, (current, t) => current + (t));
-                            szSum = x3SigmaRList.Aggregate(szSum, (current, t) => current + (t));
-                            x3sigmaRSum = szListR.Aggregate(x3sigmaRSum, (current, t) => current + (t));
+                            sumR = listR.Aggregate(sumR, (current, t) => current + (t));
+                            sumX = listX.Aggregate(sumX, (current, t) => current + (t));
 
                             int j = 1;
                             for (int i = indexPeriod * SubGroupValue; i < interval; i++)
                             {
-                                var rValue = SelectedRangeType == 0 ? x3SigmaRList[s] : x3SigmaRList[s] / (x3sigmaRSum / count) * 100;
+                                var rValue = SelectedRangeType == 0 ? listR[s] : listR[s] / (sumX / count) * 100;
                                 subGroupObservable.Add(new SubGroup
                                 {
                                     IdRow = j,
-                                    WatchGroupCollection = new ObservableCollection<Peak>(collectionSubgroups[i].ListSubgroup),
+                                    WatchGroupCollection = new ObservableCollection<Peaks>(collectionSubgroups[i].ListSubgroup),
                                     XValue = medianList[s],
                                     RValue = rValue,
                                     AvgX = sum/count,
-                                    AvgR = szSum/count,
+                                    AvgR = sumR/count,
                                     CriterionX = new ObservableCollection<Criterion>(),
                                     CriterionR = new ObservableCollection<Criterion>()
                                 });
@@ -956,11 +954,11 @@ namespace ShewhartControlCards
                             XHeader = Xavg;
                             RHeader = "R";
                             double sum = 0;
-                            double szsum = 0;
+                            double sumR = 0;
                             int interval;
                             int s = 0;
                             List<double> medianList = new List<double>();
-                            List<double> szList = new List<double>();
+                            List<double> listR = new List<double>();
                             if (collectionSubgroups.Count >= indexPeriod * SubGroupValue + SubGroupValue)
                             {
                                 interval = indexPeriod * SubGroupValue + SubGroupValue;
@@ -978,19 +976,19 @@ namespace ShewhartControlCards
 
                             for (int i = indexPeriod * SubGroupValue; i < interval; i++)
                             {
-                                double szMedianSum = 0;
-                                szMedianSum = collectionSubgroups[i].ListSubgroup.Aggregate(szMedianSum, (current, t) => current + (t.GraduirKoef));
+                                double subgroupSum = 0;
+                                subgroupSum = collectionSubgroups[i].ListSubgroup.Aggregate(subgroupSum, (current, t) => current + (t.GraduirKoef));
                                 // This list holds the arithmetic mean of each subgroup.
-                                medianList.Add(szMedianSum / collectionSubgroups[i].ListSubgroup.Count);
+                                medianList.Add(subgroupSum / collectionSubgroups[i].ListSubgroup.Count);
 
                                 List<double> values = collectionSubgroups[i].ListSubgroup.Select(t => t.GraduirKoef).ToList();
                                 values.Sort();
-                                szList.Add(values.Last() - values.First());
+                                listR.Add(values.Last() - values.First());
 
                             }
 
                             sum = medianList.Aggregate(sum, (current, t) => current + (t));
-                            szsum = szList.Aggregate(szsum, (current, t) => current + (t));
+                            sumR = listR.Aggregate(sumR, (current, t) => current + (t));
 
                             int j = 1;
                             for (int i = indexPeriod * SubGroupValue; i < interval; i++)
@@ -998,15 +996,15 @@ namespace ShewhartControlCards
                                 // With a non-zero SelectedRangeType the range is expressed in
                                 // percent of the average of medianList, which here holds subgroup
                                 // means.
-                                var rValue = SelectedRangeType == 0 ? szList[s] : szList[s] / (sum / count) * 100;
+                                var rValue = SelectedRangeType == 0 ? listR[s] : listR[s] / (sum / count) * 100;
                                 subGroupObservable.Add(new SubGroup
                                 {
                                     IdRow = j,
-                                    WatchGroupCollection = new ObservableCollection<Peak>(collectionSubgroups[i].ListSubgroup),
+                                    WatchGroupCollection = new ObservableCollection<Peaks>(collectionSubgroups[i].ListSubgroup),
                                     XValue = medianList[s],
                                     RValue = rValue,
                                     AvgX = sum/count,
-                                    AvgR = szsum/count,
+                                    AvgR = sumR/count,
                                     CriterionX = new ObservableCollection<Criterion>(),
                                     CriterionR = new ObservableCollection<Criterion>()
                                 });
@@ -1019,11 +1017,11 @@ namespace ShewhartControlCards
                             XHeader = Xavg;
                             RHeader = "R";
                             double sum = 0;
-                            double szsum = 0;
+                            double sumR = 0;
                             int interval;
                             int s = 0;
                             List<double> medianList = new List<double>();
-                            List<double> szList = new List<double>();
+                            List<double> listR = new List<double>();
                             if (collectionSubgroups.Count >= indexPeriod * SubGroupValue + SubGroupValue)
                             {
                                 interval = indexPeriod * SubGroupValue + SubGroupValue;
@@ -1040,31 +1038,31 @@ namespace ShewhartControlCards
 
                             for (int i = indexPeriod * SubGroupValue; i < interval; i++)
                             {
-                                double szMedianSum = 0;
-                                szMedianSum = collectionSubgroups[i].ListSubgroup.Aggregate(szMedianSum, (current, t) => current + (ImportValue == ValueImport.Area ? t.PeakData.Calculation.Area : t.PeakData.Calculation.Height));
-                                medianList.Add(szMedianSum / collectionSubgroups[i].ListSubgroup.Count);
+                                double subgroupSum = 0;
+                                subgroupSum = collectionSubgroups[i].ListSubgroup.Aggregate(subgroupSum, (current, t) => current + (ImportValue == ValueImport.Area ? t.PeakData.Calculation.Area : t.PeakData.Calculation.Height));
+                                medianList.Add(subgroupSum / collectionSubgroups[i].ListSubgroup.Count);
 
                                 List<double> values = collectionSubgroups[i].ListSubgroup.Select(t => ImportValue == ValueImport.Area ? t.PeakData.Calculation.Area : t.PeakData.Calculation.Height).ToList();
                                 values.Sort();
-                                szList.Add(values.Last() - values.First());
+                                listR.Add(values.Last() - values.First());
 
                             }
 
                             sum = medianList.Aggregate(sum, (current, t) => current + (t));
-                            szsum = szList.Aggregate(szsum, (current, t) => current + (t));
+                            sumR = listR.Aggregate(sumR, (current, t) => current + (t));
 
                             int j = 1;
                             for (int i = indexPeriod * SubGroupValue; i < interval; i++)
                             {
-                                var rValue = SelectedRangeType == 0 ? szList[s] : szList[s] / (sum / count) * 100;
+                                var rValue = SelectedRangeType == 0 ? listR[s] : listR[s] / (sum / count) * 100;
                                 subGroupObservable.Add(new SubGroup
                                 {
                                     IdRow = j,
-                                    WatchGroupCollection = new ObservableCollection<Peak>(collectionSubgroups[i].ListSubgroup),
+                                    WatchGroupCollection = new ObservableCollection<Peaks>(collectionSubgroups[i].ListSubgroup),
                                     XValue = medianList[s],
                                     RValue = rValue,
                                     AvgX = sum/count,
-                                    AvgR = szsum/count,
+                                    AvgR = sumR/count,
                                     CriterionX = new ObservableCollection<Criterion>(),
                                     CriterionR = new ObservableCollection<Criterion>()
                                 });
@@ -1078,11 +1076,11 @@ namespace ShewhartControlCards
                             XHeader = Xavg;
                             RHeader = "R";
                             double sum = 0;
-                            double szsum = 0;
+                            double sumR = 0;
                             int interval;
                             int s = 0;
                             List<double> medianList = new List<double>();
-                            List<double> szList = new List<double>();
+                            List<double> listR = new List<double>();
                             if (collectionSubgroups.Count >= indexPeriod * SubGroupValue + SubGroupValue)
                             {
                                 interval = indexPeriod * SubGroupValue + SubGroupValue;
@@ -1099,7 +1097,7 @@ namespace ShewhartControlCards
 
                             for (int i = indexPeriod * SubGroupValue; i < interval; i++)
                             {
-                                double szMedianSum = 0;
+                                double subgroupSum = 0;
                                 for (int u = 0; u < collectionSubgroups[i].ListSubgroup.Count; u++)
                                 {
                                     if (Double.IsNaN(collectionSubgroups[i].ListSubgroup[u].PeakData.Calculation.Concentration.Value))
@@ -1111,30 +1109,30 @@ namespace ShewhartControlCards
                                 }
 
                                 // The mean uses concentrations after NaN was replaced.
-                                szMedianSum = collectionSubgroups[i].ListSubgroup.Aggregate(szMedianSum, (current, t) => current + (t.PeakData.Calculation.Concentration.Value));
-                                medianList.Add(szMedianSum / collectionSubgroups[i].ListSubgroup.Count);
+                                subgroupSum = collectionSubgroups[i].ListSubgroup.Aggregate(subgroupSum, (current, t) => current + (t.PeakData.Calculation.Concentration.Value));
+                                medianList.Add(subgroupSum / collectionSubgroups[i].ListSubgroup.Count);
 
                                 List<double> values = collectionSubgroups[i].ListSubgroup.Select(t => t.PeakData.Calculation.Concentration.Value).ToList();
                                 values.Sort();
-                                szList.Add(values.Last() - values.First());
+                                listR.Add(values.Last() - values.First());
 
                             }
 
                             sum = medianList.Aggregate(sum, (current, t) => current + (t));
-                            szsum = szList.Aggregate(szsum, (current, t) => current + (t));
+                            sumR = listR.Aggregate(sumR, (current, t) => current + (t));
 
                             int j = 1;
                             for (int i = indexPeriod * SubGroupValue; i < interval; i++)
                             {
-                                var rValue = SelectedRangeType == 0 ? szList[s] : szList[s] / (sum / count) * 100;
+                                var rValue = SelectedRangeType == 0 ? listR[s] : listR[s] / (sum / count) * 100;
                                 subGroupObservable.Add(new SubGroup
                                 {
                                     IdRow = j,
-                                    WatchGroupCollection = new ObservableCollection<Peak>(collectionSubgroups[i].ListSubgroup),
+                                    WatchGroupCollection = new ObservableCollection<Peaks>(collectionSubgroups[i].ListSubgroup),
                                     XValue = medianList[s],
                                     RValue = rValue,
                                     AvgX = sum/count,
-                                    AvgR = szsum/count,
+                                    AvgR = sumR/count,
                                     CriterionX = new ObservableCollection<Criterion>(),
                                     CriterionR = new ObservableCollection<Criterion>()
                                 });
@@ -1153,11 +1151,11 @@ namespace ShewhartControlCards
                             XHeader = Xavg;
                             RHeader = "s";
                             double sum = 0;
-                            double szsum = 0;
+                            double sumR = 0;
                             int interval;
                             int j = 0;
                             List<double> xMiddle = new List<double>();
-                            List<double> szList = new List<double>();
+                            List<double> listR = new List<double>();
                             if (collectionSubgroups.Count >= indexPeriod * SubGroupValue + SubGroupValue)
                             {
                                 interval = indexPeriod * SubGroupValue + SubGroupValue;
@@ -1175,45 +1173,45 @@ namespace ShewhartControlCards
 
                             for (int i = indexPeriod * SubGroupValue; i < interval; i++)
                             {
-                                double s1 = 0;
-                                s1 = collectionSubgroups[i].ListSubgroup.Aggregate(s1, (current, t) => current + (t.GraduirKoef));
-                                xMiddle.Add(s1 / collectionSubgroups[i].ListSubgroup.Count);
+                                double subgroupSum = 0;
+                                subgroupSum = collectionSubgroups[i].ListSubgroup.Aggregate(subgroupSum, (current, t) => current + (t.GraduirKoef));
+                                xMiddle.Add(subgroupSum / collectionSubgroups[i].ListSubgroup.Count);
 
-                                List<double> sList = new List<double>();
-                                double sPart = 0;
+                                List<double> squares = new List<double>();
+                                double squaresSum = 0;
                                 for (int u = 0; u < collectionSubgroups[i].ListSubgroup.Count; u++)
                                 {
                                     // xMiddle starts at the period's first subgroup, so its index
                                     // is offset by startPeriod.
-                                    var s2 = Math.Pow(collectionSubgroups[i].ListSubgroup[u].GraduirKoef - xMiddle[i - startPeriod], 2);
-                                    sList.Add(s2);
+                                    var square = Math.Pow(collectionSubgroups[i].ListSubgroup[u].GraduirKoef - xMiddle[i - startPeriod], 2);
+                                    squares.Add(square);
                                 }
-                                sPart = sList.Aggregate(sPart, (current, t) => current + (t));
+                                squaresSum = squares.Aggregate(squaresSum, (current, t) => current + (t));
                                 // Sample standard deviation within a subgroup with n - 1. For
                                 // example, 2, 4, 6 gives a mean of 4 and s = 2. With WatchNumber 1
                                 // this is 0/0, which is NaN.
-                                szList.Add(Math.Sqrt(sPart / (collectionSubgroups[i].ListSubgroup.Count - 1)));
+                                listR.Add(Math.Sqrt(squaresSum / (collectionSubgroups[i].ListSubgroup.Count - 1)));
                             }
 
                             sum = xMiddle.Aggregate(sum, (current, t) => current + (t));
-                            szsum = szList.Aggregate(szsum, (current, t) => current + (t));
+                            sumR = listR.Aggregate(sumR, (current, t) => current + (t));
 
-                            int j1 = 1;
+                            int idRow = 1;
                             for (int i = indexPeriod * SubGroupValue; i < interval; i++)
                             {
                                 subGroupObservable.Add(new SubGroup
                                 {
-                                    IdRow = j1,
-                                    WatchGroupCollection = new ObservableCollection<Peak>(collectionSubgroups[i].ListSubgroup),
+                                    IdRow = idRow,
+                                    WatchGroupCollection = new ObservableCollection<Peaks>(collectionSubgroups[i].ListSubgroup),
                                     XValue = xMiddle[j],
-                                    RValue = szList[j],
+                                    RValue = listR[j],
                                     AvgX = sum/count,
-                                    AvgR = szsum/count,
+                                    AvgR = sumR/count,
                                     CriterionX = new ObservableCollection<Criterion>(),
                                     CriterionR = new ObservableCollection<Criterion>()
                                 });
                                 j++;
-                                j1++;
+                                idRow++;
                             }
                         }
                         else if (ImportValue == ValueImport.Area || ImportValue == ValueImport.Height)
@@ -1221,11 +1219,11 @@ namespace ShewhartControlCards
                             XHeader = Xavg;
                             RHeader = "s";
                             double sum = 0;
-                            double szsum = 0;
+                            double sumR = 0;
                             int interval;
                             int j = 0;
                             List<double> xMiddle = new List<double>();
-                            List<double> szList = new List<double>();
+                            List<double> listR = new List<double>();
                             if (collectionSubgroups.Count >= indexPeriod * SubGroupValue + SubGroupValue)
                             {
                                 interval = indexPeriod * SubGroupValue + SubGroupValue;
@@ -1242,41 +1240,41 @@ namespace ShewhartControlCards
 
                             for (int i = indexPeriod * SubGroupValue; i < interval; i++)
                             {
-                                double s1 = 0;
-                                s1 = collectionSubgroups[i].ListSubgroup.Aggregate(s1, (current, t) => current + (ImportValue == ValueImport.Area ? t.PeakData.Calculation.Area : t.PeakData.Calculation.Height));
-                                xMiddle.Add(s1 / collectionSubgroups[i].ListSubgroup.Count);
+                                double subgroupSum = 0;
+                                subgroupSum = collectionSubgroups[i].ListSubgroup.Aggregate(subgroupSum, (current, t) => current + (ImportValue == ValueImport.Area ? t.PeakData.Calculation.Area : t.PeakData.Calculation.Height));
+                                xMiddle.Add(subgroupSum / collectionSubgroups[i].ListSubgroup.Count);
 
-                                List<double> sList = new List<double>();
-                                double sPart = 0;
+                                List<double> squares = new List<double>();
+                                double squaresSum = 0;
                                 for (int u = 0; u < collectionSubgroups[i].ListSubgroup.Count; u++)
                                 {
                                     // Deviation of area or height from this subgroup's mean.
-                                    var s2 = Math.Pow((ImportValue == ValueImport.Area ? collectionSubgroups[i].ListSubgroup[u].PeakData.Calculation.Area : collectionSubgroups[i].ListSubgroup[u].PeakData.Calculation.Height) - xMiddle[i - startPeriod], 2);
-                                    sList.Add(s2);
+                                    var square = Math.Pow((ImportValue == ValueImport.Area ? collectionSubgroups[i].ListSubgroup[u].PeakData.Calculation.Area : collectionSubgroups[i].ListSubgroup[u].PeakData.Calculation.Height) - xMiddle[i - startPeriod], 2);
+                                    squares.Add(square);
                                 }
-                                sPart = sList.Aggregate(sPart, (current, t) => current + (t));
-                                szList.Add(Math.Sqrt(sPart / (collectionSubgroups[i].ListSubgroup.Count - 1)));
+                                squaresSum = squares.Aggregate(squaresSum, (current, t) => current + (t));
+                                listR.Add(Math.Sqrt(squaresSum / (collectionSubgroups[i].ListSubgroup.Count - 1)));
                             }
 
                             sum = xMiddle.Aggregate(sum, (current, t) => current + (t));
-                            szsum = szList.Aggregate(szsum, (current, t) => current + (t));
+                            sumR = listR.Aggregate(sumR, (current, t) => current + (t));
 
-                            int j1 = 1;
+                            int idRow = 1;
                             for (int i = indexPeriod * SubGroupValue; i < interval; i++)
                             {
                                 subGroupObservable.Add(new SubGroup
                                 {
-                                    IdRow = j1,
-                                    WatchGroupCollection = new ObservableCollection<Peak>(collectionSubgroups[i].ListSubgroup),
+                                    IdRow = idRow,
+                                    WatchGroupCollection = new ObservableCollection<Peaks>(collectionSubgroups[i].ListSubgroup),
                                     XValue = xMiddle[j],
-                                    RValue = szList[j],
+                                    RValue = listR[j],
                                     AvgX = sum/count,
-                                    AvgR = szsum/count,
+                                    AvgR = sumR/count,
                                     CriterionX = new ObservableCollection<Criterion>(),
                                     CriterionR = new ObservableCollection<Criterion>()
                                 });
                                 j++;
-                                j1++;
+                                idRow++;
                             }
                         }
                         else
@@ -1284,11 +1282,11 @@ namespace ShewhartControlCards
                             XHeader = Xavg;
                             RHeader = "s";
                             double sum = 0;
-                            double szsum = 0;
+                            double sumR = 0;
                             int interval;
                             int j = 0;
                             List<double> xMiddle = new List<double>();
-                            List<double> szList = new List<double>();
+                            List<double> listR = new List<double>();
                             if (collectionSubgroups.Count >= indexPeriod * SubGroupValue + SubGroupValue)
                             {
                                 interval = indexPeriod * SubGroupValue + SubGroupValue;
@@ -1315,42 +1313,42 @@ namespace ShewhartControlCards
 
                                 }
 
-                                double s1 = 0;
-                                s1 = collectionSubgroups[i].ListSubgroup.Aggregate(s1, (current, t) => current + (t.PeakData.Calculation.Concentration.Value));
-                                xMiddle.Add(s1 / collectionSubgroups[i].ListSubgroup.Count);
+                                double subgroupSum = 0;
+                                subgroupSum = collectionSubgroups[i].ListSubgroup.Aggregate(subgroupSum, (current, t) => current + (t.PeakData.Calculation.Concentration.Value));
+                                xMiddle.Add(subgroupSum / collectionSubgroups[i].ListSubgroup.Count);
 
-                                List<double> sList = new List<double>();
-                                double sPart = 0;
+                                List<double> squares = new List<double>();
+                                double squaresSum = 0;
                                 for (int u = 0; u < collectionSubgroups[i].ListSubgroup.Count; u++)
                                 {
                                     // Deviation of concentration from this subgroup's mean, after
                                     // NaN was replaced.
-                                    var s2 = Math.Pow(collectionSubgroups[i].ListSubgroup[u].PeakData.Calculation.Concentration.Value - xMiddle[i - startPeriod], 2);
-                                    sList.Add(s2);
+                                    var square = Math.Pow(collectionSubgroups[i].ListSubgroup[u].PeakData.Calculation.Concentration.Value - xMiddle[i - startPeriod], 2);
+                                    squares.Add(square);
                                 }
-                                sPart = sList.Aggregate(sPart, (current, t) => current + (t));
-                                szList.Add(Math.Sqrt(sPart / (collectionSubgroups[i].ListSubgroup.Count - 1)));
+                                squaresSum = squares.Aggregate(squaresSum, (current, t) => current + (t));
+                                listR.Add(Math.Sqrt(squaresSum / (collectionSubgroups[i].ListSubgroup.Count - 1)));
                             }
 
                             sum = xMiddle.Aggregate(sum, (current, t) => current + (t));
-                            szsum = szList.Aggregate(szsum, (current, t) => current + (t));
+                            sumR = listR.Aggregate(sumR, (current, t) => current + (t));
 
-                            int j1 = 1;
+                            int idRow = 1;
                             for (int i = indexPeriod * SubGroupValue; i < interval; i++)
                             {
                                 subGroupObservable.Add(new SubGroup
                                 {
-                                    IdRow = j1,
-                                    WatchGroupCollection = new ObservableCollection<Peak>(collectionSubgroups[i].ListSubgroup),
+                                    IdRow = idRow,
+                                    WatchGroupCollection = new ObservableCollection<Peaks>(collectionSubgroups[i].ListSubgroup),
                                     XValue = xMiddle[j],
-                                    RValue = szList[j],
+                                    RValue = listR[j],
                                     AvgX = sum/count,
-                                    AvgR = szsum/count,
+                                    AvgR = sumR/count,
                                     CriterionX = new ObservableCollection<Criterion>(),
                                     CriterionR = new ObservableCollection<Criterion>()
                                 });
                                 j++;
-                                j1++;
+                                idRow++;
                             }
                         }
                     }

@@ -136,13 +136,13 @@ namespace ShewhartControlCards
                     listSubgroupSortedOfNumber.Add(koefInSubgroup);
                 }
 //======================Для строки X и R===========================
-                foreach (var itemListSubgrouptOfNumber in listSubgroupSortedOfNumber)
+                foreach (var itemListSubgroupOfNumber in listSubgroupSortedOfNumber)
                 {
                     // Clearing per coefficient index means the rows left after the loop belong to
                     // the last index only.
                     listSubGroupInPeriod.Clear();
                     subGroupValue.Clear();
-                    foreach (var itemkoef in itemListSubgrouptOfNumber)
+                    foreach (var itemkoef in itemListSubgroupOfNumber)
                     {
                         // Values are cut into consecutive subgroups of WatchNumber items. For
                         // example, 7 values with WatchNumber 3 give subgroups {1,2,3} and {4,5,6}.
@@ -185,7 +185,7 @@ namespace ShewhartControlCards
                         var componentRanges = new List<double>();
                         //Если число строк в периоде меньше параметра в "шестеренке", то число заполненных строк =
                         //полное число строк в периоде
-                        int numberFillSubGrops;
+                        int numberFillSubGroups;
                         int i = 0;
                         // A period spans subgroups indexPeriod*SubGroupValue up to, but not
                         // including, (indexPeriod+1)*SubGroupValue. With indexPeriod 2 and
@@ -194,19 +194,19 @@ namespace ShewhartControlCards
                         // subgroup.
                         if (listSubGroupInPeriod.Count >= indexPeriod * SubGroupValue + SubGroupValue)
                         {
-                            numberFillSubGrops = indexPeriod * SubGroupValue + SubGroupValue;
+                            numberFillSubGroups = indexPeriod * SubGroupValue + SubGroupValue;
                             EndsOrActive = true;
                         }
                         else
                         {
                             EndsOrActive = false;
-                            numberFillSubGrops = listSubGroupInPeriod.Count;
+                            numberFillSubGroups = listSubGroupInPeriod.Count;
                         }
                         // The moving range is the absolute difference from the previous subgroup.
                         // At a period start after the first one, the previous subgroup is the last
                         // row of the preceding period. Only the very first subgroup (t == 0) gets
                         // a range of 0.
-                        for (int t = indexPeriod * SubGroupValue; t < numberFillSubGrops; t++)
+                        for (int t = indexPeriod * SubGroupValue; t < numberFillSubGroups; t++)
                         {
                             //Сумма значений даного коэффициента
                             componentSum += listSubGroupInPeriod[t].ListSubgroup.First().Koefficient;
@@ -230,7 +230,7 @@ namespace ShewhartControlCards
                         // filled. In an incomplete period, AvgX and AvgR come out smaller than the
                         // mean of the rows shown. For example, 3 rows summing to 6 with
                         // SubGroupValue 5 give 1.2, not 2.
-                        for (int j = indexPeriod * SubGroupValue; j < numberFillSubGrops; j++)
+                        for (int j = indexPeriod * SubGroupValue; j < numberFillSubGroups; j++)
                         {
                             //Данные сабгруппы с информацией по X, R, id
                             subGroupValue.Add(new SubGroup
@@ -239,7 +239,7 @@ namespace ShewhartControlCards
                                 XValue = listSubGroupInPeriod[j].ListSubgroup.First().Koefficient,
                                 RValue = componentRanges[i],
                                 AvgX = componentSum / SubGroupValue,
-                                AvgR = ((AvgR = componentSumRanges / SubGroupValue)),
+                                AvgR = AvgR = componentSumRanges / SubGroupValue,
                                 CriterionX = new ObservableCollection<Criterion>(),
                                 CriterionR = new ObservableCollection<Criterion>()
                             });
@@ -258,25 +258,25 @@ namespace ShewhartControlCards
                         // This is the median chart. The X row is the subgroup median, and R is the
                         // subgroup's max minus min.
                         double componentSumOfList = 0;
-                        double resSumListKoeffOfSubgroupFirstTwoLast = 0;
-                        int numberFillSubGrops;
+                        double sumR = 0;
+                        int numberFillSubGroups;
                         var currentMed = new List<double>();
                         var listStatisticRange = new List<double>();
 
                         if (listSubGroupInPeriod.Count >= indexPeriod * SubGroupValue + SubGroupValue)
                         {
-                            numberFillSubGrops = indexPeriod * SubGroupValue + SubGroupValue;
+                            numberFillSubGroups = indexPeriod * SubGroupValue + SubGroupValue;
                             EndsOrActive = true;
                         }
                         else
                         {
-                            numberFillSubGrops = listSubGroupInPeriod.Count;
+                            numberFillSubGroups = listSubGroupInPeriod.Count;
                             EndsOrActive = false;
                         }
                     
                         var numberOfRowInPeriod = 1;
-                        var numberSubroup = 0;
-                        for (int t = indexPeriod * SubGroupValue; t < numberFillSubGrops; t++)
+                        var numberSubgroup = 0;
+                        for (int t = indexPeriod * SubGroupValue; t < numberFillSubGroups; t++)
                         {
 
                             //копирование списка в List<double> для дальнейших вычислений
@@ -309,27 +309,27 @@ namespace ShewhartControlCards
                         componentSumOfList = currentMed.Aggregate(componentSumOfList, (current, t) => current + t);
                         // As in the other charts, the sums cover only rows of this period, while
                         // the divisor is the full period length SubGroupValue.
-                        resSumListKoeffOfSubgroupFirstTwoLast =
-                            listStatisticRange.Aggregate(resSumListKoeffOfSubgroupFirstTwoLast,
+                        sumR =
+                            listStatisticRange.Aggregate(sumR,
                                 (current, t) => current + t);
 
-                        // numberSubroup indexes the per-period lists from 0, while j runs over
+                        // numberSubgroup indexes the per-period lists from 0, while j runs over
                         // absolute subgroup indices.
-                        for (int j = indexPeriod*SubGroupValue; j < numberFillSubGrops; j++)
+                        for (int j = indexPeriod*SubGroupValue; j < numberFillSubGroups; j++)
                         {
                             //Данные сабгруппы с информацией по X, R, id
                             subGroupValue.Add(new SubGroup
                             {
                                 IdRow = numberOfRowInPeriod,
-                                XValue = currentMed[numberSubroup],
-                                RValue = listStatisticRange[numberSubroup],
+                                XValue = currentMed[numberSubgroup],
+                                RValue = listStatisticRange[numberSubgroup],
                                 AvgX = componentSumOfList/SubGroupValue,
-                                AvgR = resSumListKoeffOfSubgroupFirstTwoLast/SubGroupValue,
+                                AvgR = sumR/SubGroupValue,
                                 CriterionX = new ObservableCollection<Criterion>(),
                                 CriterionR = new ObservableCollection<Criterion>()
                             });
                             //медиана од одной подгруппы
-                            numberSubroup++;
+                            numberSubgroup++;
                             //id row
                             numberOfRowInPeriod++;
                         }
@@ -344,25 +344,25 @@ namespace ShewhartControlCards
 
                         // This is the mean-range chart. X is the arithmetic mean of the subgroup,
                         // and R is its max minus min. For example, {2,5,3} gives X 3.33 and R 3.
-                        double resSumListKoefInSubgroupCurrent = 0;
-                        double resSumListKoeffOfSubgroupFirstLast = 0;
+                        double sumX = 0;
+                        double sumR = 0;
 
-                        int numberFillSubGrops;
+                        int numberFillSubGroups;
                         var listAverageSubgroup = new List<double>();
                         var listStatisticRange = new List<double>();
 
                         if (listSubGroupInPeriod.Count >= indexPeriod * SubGroupValue + SubGroupValue)
                         {
-                            numberFillSubGrops = indexPeriod * SubGroupValue + SubGroupValue;
+                            numberFillSubGroups = indexPeriod * SubGroupValue + SubGroupValue;
                             EndsOrActive = true;
                         }
                         else
                         {
-                            numberFillSubGrops = listSubGroupInPeriod.Count;
+                            numberFillSubGroups = listSubGroupInPeriod.Count;
                             EndsOrActive = false;
                         }
 
-                        for (int t = indexPeriod * SubGroupValue; t < numberFillSubGrops; t++)
+                        for (int t = indexPeriod * SubGroupValue; t < numberFillSubGroups; t++)
                         {
                             var currentAvgSubgroup =0.0;
                             //вычисление среднего текущей подгруппы 
@@ -387,31 +387,31 @@ namespace ShewhartControlCards
                         }
 
                         //суммируем текущее среднее Xср и текщий диапазон R
-                        resSumListKoefInSubgroupCurrent =
-                            listAverageSubgroup.Aggregate(resSumListKoefInSubgroupCurrent,
+                        sumX =
+                            listAverageSubgroup.Aggregate(sumX,
                                 (current, t) => current + t);
 
-                        resSumListKoeffOfSubgroupFirstLast = listStatisticRange.Aggregate(resSumListKoeffOfSubgroupFirstLast,
+                        sumR = listStatisticRange.Aggregate(sumR,
                             (current, t) => current + t);
 
                         //вывод в график
                         var numberOfRowInPeriod = 1;
-                        var numberSubroup = 0;
-                        for (int j = indexPeriod * SubGroupValue; j < numberFillSubGrops; j++)
+                        var numberSubgroup = 0;
+                        for (int j = indexPeriod * SubGroupValue; j < numberFillSubGroups; j++)
                         {
                             //Данные сабгруппы с информацией по X, R, id
                             subGroupValue.Add(new SubGroup
                             {
                                 IdRow = numberOfRowInPeriod,
-                                XValue = listAverageSubgroup[numberSubroup],
-                                RValue = listStatisticRange[numberSubroup],
-                                AvgX = (resSumListKoefInSubgroupCurrent) / SubGroupValue,
-                                AvgR = resSumListKoeffOfSubgroupFirstLast/SubGroupValue,
+                                XValue = listAverageSubgroup[numberSubgroup],
+                                RValue = listStatisticRange[numberSubgroup],
+                                AvgX = sumX / SubGroupValue,
+                                AvgR = sumR/SubGroupValue,
                                 CriterionX = new ObservableCollection<Criterion>(),
                                 CriterionR = new ObservableCollection<Criterion>()
                             });
                             //Xсредний от одной подгруппы
-                            numberSubroup++;
+                            numberSubgroup++;
                             //id row
                             numberOfRowInPeriod++;
                         }
@@ -424,24 +424,24 @@ namespace ShewhartControlCards
                         // row is the sample standard deviation S instead of a range.
                         XHeader = Resources.XHeader_Xaverage;
                         RHeader = "S";
-                        double resSumListKoefInSubgroupCurrent = 0;
-                        double resSumListKoeffOfSubgroupFirstLast = 0;
+                        double sumX = 0;
+                        double sumR = 0;
 
-                        int numberFillSubGrops;
+                        int numberFillSubGroups;
                         var listAverageSubgroup = new List<double>();
                         var listStatisticRange = new List<double>();
 
                         if (listSubGroupInPeriod.Count >= indexPeriod * SubGroupValue + SubGroupValue)
                         {
-                            numberFillSubGrops = indexPeriod * SubGroupValue + SubGroupValue;
+                            numberFillSubGroups = indexPeriod * SubGroupValue + SubGroupValue;
                             EndsOrActive = true;
                         }
                         else
                         {
-                            numberFillSubGrops = listSubGroupInPeriod.Count;
+                            numberFillSubGroups = listSubGroupInPeriod.Count;
                             EndsOrActive = false;
                         }
-                        for (int t = indexPeriod * SubGroupValue; t < numberFillSubGrops; t++)
+                        for (int t = indexPeriod * SubGroupValue; t < numberFillSubGroups; t++)
                         {
                             var currentAvgSubgroup = 0.0;
                             //вычисление среднего текущей подгруппы 
@@ -471,33 +471,32 @@ namespace ShewhartControlCards
                         }
 
                         //суммируем текущее среднее Xср и текщий диапазон R
-                        resSumListKoefInSubgroupCurrent =
-                            listAverageSubgroup.Aggregate(resSumListKoefInSubgroupCurrent,
+                        sumX =
+                            listAverageSubgroup.Aggregate(sumX,
                                 (current, t) => current + t);
 
-                        // The variable names still say FirstLast, but here they sum S values, not
-                        // ranges.
-                        resSumListKoeffOfSubgroupFirstLast = listStatisticRange.Aggregate(resSumListKoeffOfSubgroupFirstLast,
+                        // Here sumR sums S values, not ranges.
+                        sumR = listStatisticRange.Aggregate(sumR,
                             (current, t) => current + t);
 
                         //вывод в график
                         var numberOfRowInPeriod = 1;
-                        var numberSubroup = 0;
-                        for (int j = indexPeriod * SubGroupValue; j < numberFillSubGrops; j++)
+                        var numberSubgroup = 0;
+                        for (int j = indexPeriod * SubGroupValue; j < numberFillSubGroups; j++)
                         {
                             //Данные сабгруппы с информацией по X, R, id
                             subGroupValue.Add(new SubGroup
                             {
                                 IdRow = numberOfRowInPeriod,
-                                XValue = listAverageSubgroup[numberSubroup],
-                                RValue = listStatisticRange[numberSubroup],
-                                AvgX = (resSumListKoefInSubgroupCurrent) / SubGroupValue,
-                                AvgR = resSumListKoeffOfSubgroupFirstLast / SubGroupValue,
+                                XValue = listAverageSubgroup[numberSubgroup],
+                                RValue = listStatisticRange[numberSubgroup],
+                                AvgX = sumX / SubGroupValue,
+                                AvgR = sumR / SubGroupValue,
                                 CriterionX = new ObservableCollection<Criterion>(),
                                 CriterionR = new ObservableCollection<Criterion>()
                             });
                             //Xсредний от одной подгруппы
-                            numberSubroup++;
+                            numberSubgroup++;
                             //id row
                             numberOfRowInPeriod++;
                         }

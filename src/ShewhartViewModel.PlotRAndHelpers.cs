@@ -108,7 +108,7 @@ namespace ShewhartControlCards
 
             // The legend titles carry the line values rounded to RoundProp digits, so the legend
             // doubles as the table of limits.
-            var CenterLineR = new LineSeries
+            var centerLineR = new LineSeries
             {
                 Title = "CL=" + Math.Round(CentralPointsR[0].Y, RoundProp),
                 Color = OxyColor.FromRgb(0, 0, 0),
@@ -162,7 +162,7 @@ namespace ShewhartControlCards
             }
             foreach (var dataPoint in CentralPointsR)
             {
-                CenterLineR.Points.Add(dataPoint);
+                centerLineR.Points.Add(dataPoint);
             }
             // A centre value of exactly zero is treated as a line that has no colour in the
             // legend, and its text label is left out.
@@ -265,7 +265,7 @@ namespace ShewhartControlCards
             // Series order sets drawing order: the measured points go first and the limit lines
             // are drawn over them.
             OxyPlotModelR.Series.Add(seriesPointsR);
-            OxyPlotModelR.Series.Add(CenterLineR);
+            OxyPlotModelR.Series.Add(centerLineR);
             OxyPlotModelR.Series.Add(upperLineR);
             OxyPlotModelR.Series.Add(lowerLineR);
             OxyPlotModelR.Series.Add(warningLineR);
@@ -669,9 +669,9 @@ namespace ShewhartControlCards
 
                 var appProgramPath = "";
                 // On a 64-bit system the 32-bit registry view under Wow6432Node is read.
-                using var registr = Registry.LocalMachine.OpenSubKey((Environment.Is64BitOperatingSystem ? "SOFTWARE\\Wow6432Node\\Rennodex\\Browser" : "SOFTWARE\\Rennodex\\Browser"));
-                if (registr != null)
-                    appProgramPath = registr.GetValue("AppProgram").ToString();
+                using var registryKey = Registry.LocalMachine.OpenSubKey((Environment.Is64BitOperatingSystem ? "SOFTWARE\\Wow6432Node\\Rennodex\\Browser" : "SOFTWARE\\Rennodex\\Browser"));
+                if (registryKey != null)
+                    appProgramPath = registryKey.GetValue("AppProgram").ToString();
 
                 // The /Shewhart argument asks the started program to show the help for this tool.
                 var process = new Process { StartInfo = { FileName = appProgramPath, Arguments = "/Shewhart" } };
@@ -698,8 +698,8 @@ namespace ShewhartControlCards
                 var chrPath = statusChrom.Provider;
 
                 // The value read into component is not used below.
-                var component = ShewhartControlCards.HelperClasses.Registr.GetRegistrValue("Rennodex\\Analytic30", "Data");
-                var pathAnalytic = ShewhartControlCards.HelperClasses.Registr.GetRegistrValue("Rennodex\\Analytic31", "Path");
+                var component = RegistryHelper.GetRegistryValue("Rennodex\\Analytic30", "Data");
+                var pathAnalytic = RegistryHelper.GetRegistryValue("Rennodex\\Analytic31", "Path");
 
                 ProcessStartInfo startInfo;
                 startInfo = new ProcessStartInfo
@@ -749,16 +749,16 @@ namespace ShewhartControlCards
             var pathAnalytic = "";
             try
             {
-                using var registr = Registry.LocalMachine.OpenSubKey((Environment.Is64BitOperatingSystem ? "SOFTWARE\\Wow6432Node\\Rennodex\\Analytic30" : "SOFTWARE\\Rennodex\\Analytic30"));
+                using var registryKey = Registry.LocalMachine.OpenSubKey((Environment.Is64BitOperatingSystem ? "SOFTWARE\\Wow6432Node\\Rennodex\\Analytic30" : "SOFTWARE\\Rennodex\\Analytic30"));
                 if (pathOrData == true)
                 {
-                    if (registr != null)
-                        pathAnalytic = registr.GetValue("Path").ToString();
+                    if (registryKey != null)
+                        pathAnalytic = registryKey.GetValue("Path").ToString();
                 }
                 else
                 {
-                    if (registr != null)
-                        pathAnalytic = registr.GetValue("Data").ToString();
+                    if (registryKey != null)
+                        pathAnalytic = registryKey.GetValue("Data").ToString();
                 }
             }
             catch (Exception ex)

@@ -660,22 +660,22 @@ namespace ShewhartControlCards
                 // its ShewhartCharts subfolder.
                 string path = analyticPath.Equals("") ? AppDomain.CurrentDomain.BaseDirectory : analyticPath + "\\ShewhartCharts";
 
-                var sf = new Microsoft.Win32.SaveFileDialog { InitialDirectory = path, Filter = "Method file (*.mef)|*.mef", AddExtension = true, RestoreDirectory = true };
-                if (sf.ShowDialog() == true)
+                var saveDialog = new Microsoft.Win32.SaveFileDialog { InitialDirectory = path, Filter = "Method file (*.mef)|*.mef", AddExtension = true, RestoreDirectory = true };
+                if (saveDialog.ShowDialog() == true)
                 {
-                    string fileName = sf.FileName;
+                    string fileName = saveDialog.FileName;
 
                     try
                     {
                         // Both XML parts are first written to a local application data folder,
                         // then zipped into the chosen file and deleted.
-                        string path1 = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Chromatec\\Shewhart\\";
-                        if (!Directory.Exists(path1))
+                        string tempFolder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Chromatec\\Shewhart\\";
+                        if (!Directory.Exists(tempFolder))
                         {
-                            Directory.CreateDirectory(path1);
+                            Directory.CreateDirectory(tempFolder);
                         }
-                        string pathFileMethod = path1 + "\\" + "_method.xml";
-                        string pathFilePeriodCollection = path1 + "\\" + "_periods.xml";
+                        string pathFileMethod = tempFolder + "\\" + "_method.xml";
+                        string pathFilePeriodCollection = tempFolder + "\\" + "_periods.xml";
                         FileInfo fileInfoMethod = new FileInfo(pathFileMethod);
                         FileInfo fileInfoPeriodCollection = new FileInfo(pathFilePeriodCollection);
 
@@ -692,11 +692,11 @@ namespace ShewhartControlCards
 
                         // AddFile keeps each file's directory path inside the archive; OpenFile
                         // uses only the file name part when extracting.
-                        using (ZipFile a = new ZipFile())
+                        using (ZipFile zip = new ZipFile())
                         {
-                            a.AddFile(pathFileMethod);
-                            a.AddFile(pathFilePeriodCollection);
-                            a.Save(fileName);
+                            zip.AddFile(pathFileMethod);
+                            zip.AddFile(pathFilePeriodCollection);
+                            zip.Save(fileName);
                         }
                         // The temporary files are deleted only after the archive was saved; if
                         // saving throws they stay in the folder.
@@ -740,9 +740,7 @@ namespace ShewhartControlCards
                 SelectedComponents.Clear();
                 AllPeaksCollections.Clear();
 
-                string fileName = "";
-                fileName = dialog.FileName;
-                OpenFile(fileName);
+                OpenFile(dialog.FileName);
             }
         }
 
@@ -752,16 +750,16 @@ namespace ShewhartControlCards
             {
                 TitleName = Resources.ShewhartViewModel_TitleName + " " + Version + " - " + fileName;
 
-                using (ZipFile zip = Ionic.Zip.ZipFile.Read(fileName))
+                using (ZipFile zip = ZipFile.Read(fileName))
                 {
 
                     foreach (ZipEntry e in zip)
                     {
                         // Entries are extracted by bare file name into a fixed folder, overwriting
                         // what is there; this is not the folder Save writes to.
-                        using (System.IO.FileStream z = System.IO.File.Open(Directory.CreateDirectory(@"C:\ProgramData\Chromatec\Shewhart\").FullName + Path.GetFileName(e.FileName), System.IO.FileMode.Create, System.IO.FileAccess.Write))
+                        using (FileStream stream = File.Open(Directory.CreateDirectory(@"C:\ProgramData\Chromatec\Shewhart\").FullName + Path.GetFileName(e.FileName), FileMode.Create, FileAccess.Write))
                         {
-                            e.Extract(z);
+                            e.Extract(stream);
                         }
                     }
                 }

@@ -440,17 +440,17 @@ namespace ShewhartControlCards
                 OutputText = Resources.CreateOutput_OutputText1 + PeriodCollection[indexPeriod].CardComponents[indexComponent].ComponentName + Resources.CreateOutput_OutputText2 + PeriodCollection[indexPeriod].PeriodName + Resources.CreateOutput_OutputText3;
 
                 //Определяем наличие точек выходящих за пределы
-                var findedBeyondPoints = DetectedBeyondPoints(indexPeriod, indexComponent);
+                var foundBeyondPoints = DetectedBeyondPoints(indexPeriod, indexComponent);
                 // The seed is null, and string concatenation treats it as empty. Zero-based
                 // indices become 1-based with a trailing comma, so points {2, 5} give "3,6,".
-                var strPoints = findedBeyondPoints.Aggregate((string)null, (current, t) => current + (t + 1) + ",");
+                var strPoints = foundBeyondPoints.Aggregate((string)null, (current, t) => current + (t + 1) + ",");
                 //Заполняем ключи
                 _outputKey[0] = Resources.CreateOutput_ResearchMethod;
                 _outputKey[1] = Resources.CreateOutput_BeyondLimitPoints;
                 // Slots 3 and 4 are filled only in some of the cases below, so they start empty.
                 _outputKey[3] = _outputValue[3] = _outputKey[4] = _outputValue[4] = "";
                 //Заполняем Значения
-                _outputValue[1] = findedBeyondPoints.Count > 0 ? Resources.CreateOutput_Founded + findedBeyondPoints.Count + Resources.CreateOutput_PointsInSubgroup + strPoints + Resources.CreateOutput_BeyondLimitAction : Resources.CreateOutput_NotFound;
+                _outputValue[1] = foundBeyondPoints.Count > 0 ? Resources.CreateOutput_Founded + foundBeyondPoints.Count + Resources.CreateOutput_PointsInSubgroup + strPoints + Resources.CreateOutput_BeyondLimitAction : Resources.CreateOutput_NotFound;
 
                 _outputValue[2] = listX.Count > 0 ? textX : Resources.CreateOutput_NotFound;
                 // Card type ids up to 3 use the legend title alone as the method text. Higher ids
@@ -465,7 +465,7 @@ namespace ShewhartControlCards
                     _outputKey[2] = LegendTitle + Resources.CreateOutput_Criterions;
                     _outputKey[3] = LegendTitleR + Resources.CreateOutput_Criterions;
                     _outputValue[0] = Resources.Gost_Iso + " " + LegendTitle + " и " + LegendTitleR;
-                    _outputValue[1] = findedBeyondPoints.Count > 0 ? Resources.CreateOutput_Founded + findedBeyondPoints.Count + Resources.CreateOutput_PointsInSubgroup + strPoints + Resources.CreateOutput_BeyondLimitAction : Resources.CreateOutput_NotFound;
+                    _outputValue[1] = foundBeyondPoints.Count > 0 ? Resources.CreateOutput_Founded + foundBeyondPoints.Count + Resources.CreateOutput_PointsInSubgroup + strPoints + Resources.CreateOutput_BeyondLimitAction : Resources.CreateOutput_NotFound;
                     _outputValue[3] = listR.Count > 0 ? textR : Resources.CreateOutput_NotFound;
                 }
                 else
@@ -486,14 +486,14 @@ namespace ShewhartControlCards
                 _outputKey[5] = "Заключение";
                 // Any point beyond the action limits or any criterion found makes the conclusion
                 // red. The only exception is below.
-                if (findedBeyondPoints.Count > 0 || listX.Count > 0 || listR.Count > 0)
+                if (foundBeyondPoints.Count > 0 || listX.Count > 0 || listR.Count > 0)
                 {
                     if (TypeCartId == (int)CardType.IndividualRayleighLorenz)
                     {
                         // Individual Rayleigh-Lorenz cards tolerate one outlier per 20 points:
                         // exactly one beyond-limit point, at most 20 subgroups, and no criterion
                         // triggered keeps the conclusion green.
-                        if (findedBeyondPoints.Count == 1 && SubGroupValue <= 20 && listX.Count==0 && listR.Count == 0)
+                        if (foundBeyondPoints.Count == 1 && SubGroupValue <= 20 && listX.Count==0 && listR.Count == 0)
                         {
                             // Slot 4 is filled only in this tolerated case; otherwise it stays
                             // empty.

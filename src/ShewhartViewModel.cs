@@ -997,7 +997,7 @@ namespace ShewhartControlCards
             }
 
             // Расчет отступов
-            var Step = (max - min) * 0.1;
+            var step = (max - min) * 0.1;
 
             // Создание объекта оси значений
             OxyPlotModelX.Axes.Add(new LinearAxis
@@ -1010,12 +1010,12 @@ namespace ShewhartControlCards
             });
 
             // The value axis is padded by a tenth of the span between the extremes. With max 12
-            // and min 8, Step is 0.4 and the axis shows 7.6 to 12.4. If max equals min, Step is 0
+            // and min 8, step is 0.4 and the axis shows 7.6 to 12.4. If max equals min, step is 0
             // and there is no padding. AbsoluteMinimum stops panning below zero, or below the
-            // lowest value when that is negative, minus one Step.
-            OxyPlotModelX.Axes[1].AbsoluteMinimum = Math.Min(0d, min) - Step;
-            OxyPlotModelX.Axes[1].Minimum = min - Step;
-            OxyPlotModelX.Axes[1].Maximum = max + Step;
+            // lowest value when that is negative, minus one step.
+            OxyPlotModelX.Axes[1].AbsoluteMinimum = Math.Min(0d, min) - step;
+            OxyPlotModelX.Axes[1].Minimum = min - step;
+            OxyPlotModelX.Axes[1].Maximum = max + step;
 
             // Создание объектов линий
             var pointsPlot = new LineSeries
@@ -1040,7 +1040,7 @@ namespace ShewhartControlCards
                 MarkerStrokeThickness = 2,
             };
 
-            var UPlot = new LineSeries
+            var upperPlot = new LineSeries
             {
                 Color = OxyColor.FromRgb(150, 0, 0),
                 Title = "UCL=" + Math.Round(UclPoints[0].Y, RoundProp),
@@ -1049,7 +1049,7 @@ namespace ShewhartControlCards
                 MarkerStrokeThickness = 2,
             };
 
-            var LPlot = new LineSeries
+            var lowerPlot = new LineSeries
             {
                 Color = OxyColor.FromRgb(150, 0, 0),
                 Title = "LCL=" + Math.Round(LclPoints[0].Y, RoundProp),
@@ -1104,7 +1104,7 @@ namespace ShewhartControlCards
 
             foreach (var point in UclPoints)
             {
-                UPlot.Points.Add(point);
+                upperPlot.Points.Add(point);
             }
 
             // The same zero test and placement as the CL label apply to the UCL.
@@ -1125,7 +1125,7 @@ namespace ShewhartControlCards
 
             foreach (var point in LclPoints)
             {
-                LPlot.Points.Add(point);
+                lowerPlot.Points.Add(point);
             }
 
             // The LCL label is added whatever its value, unlike the other lines.
@@ -1185,8 +1185,8 @@ namespace ShewhartControlCards
             // Series are drawn in the order they are added, so the limit and warning lines are
             // painted over the measured points.
             OxyPlotModelX.Series.Add(centralPlot);
-            OxyPlotModelX.Series.Add(UPlot);
-            OxyPlotModelX.Series.Add(LPlot);
+            OxyPlotModelX.Series.Add(upperPlot);
+            OxyPlotModelX.Series.Add(lowerPlot);
             OxyPlotModelX.Series.Add(uWarningPlot);
             OxyPlotModelX.Series.Add(lWarningPlot);
             // Passing true makes OxyPlot re-read the series data, not just redraw.

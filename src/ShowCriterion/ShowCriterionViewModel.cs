@@ -133,7 +133,7 @@ namespace ShewhartControlCards.ShowCriterion
                 Position = AxisPosition.Left
             });
 
-            var satisfParamLineSeries = new LineSeries
+            var satisfiedPointsSeries = new LineSeries
             {
                 Color = OxyColor.FromRgb(0,0,255),
                 MarkerSize = 4,
@@ -157,7 +157,7 @@ namespace ShewhartControlCards.ShowCriterion
                 // to 9 are drawn.
                 if (i == PointsCollection[0].Count)
                     break;
-                satisfParamLineSeries.Points.Add(PointsCollection[0][i]);
+                satisfiedPointsSeries.Points.Add(PointsCollection[0][i]);
             }
             
             // Each of these loops copies a whole line. The loop runs to Count inclusive, but the
@@ -195,7 +195,7 @@ namespace ShewhartControlCards.ShowCriterion
 
             // The order in which series are added sets the drawing order, so the measurement line
             // is drawn first and the limit lines are drawn over it.
-            OxyPlotModel.Series.Add(satisfParamLineSeries);
+            OxyPlotModel.Series.Add(satisfiedPointsSeries);
             OxyPlotModel.Series.Add(centralLineSeries);
             OxyPlotModel.Series.Add(lowRuleSeries);
             OxyPlotModel.Series.Add(highRuleSeries);
