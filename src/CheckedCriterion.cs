@@ -1,11 +1,11 @@
-using OxyPlot.Annotations;
+using ShewhartControlCards.HelperClasses;
 
 namespace ShewhartControlCards
 {
     /// <summary>
     /// Pairs a Criterion with a ticked flag so a bound view can react when the selection changes.
     /// </summary>
-    public class CheckedCriterion :  ShewhartControlCards.HelperClasses.PropertyChangedBaseClass
+    public class CheckedCriterion : PropertyChangedBaseClass
     {
         private bool _isChecked;
         private Criterion _criterion;

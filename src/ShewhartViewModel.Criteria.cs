@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using OxyPlot;
-using OxyPlot;
 using ShewhartControlCards.HelperClasses;
 using ShewhartControlCards.ManualInput;
 using ShewhartControlCards.ShowCriterion;

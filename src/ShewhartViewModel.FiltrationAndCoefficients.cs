@@ -101,7 +101,7 @@ namespace ShewhartControlCards
                     {
                         // Only polynomial calibrations carry a coefficient list K. Peaks with any
                         // other calibration type are skipped entirely.
-                        var koeffsOfComponent = ((component.PeakData.CalibrationFunc as Rennodex.Chromatogram.Model.PolynomialCalibrationFunction).K);
+                        var koeffsOfComponent = (component.PeakData.CalibrationFunc as Rennodex.Chromatogram.Model.PolynomialCalibrationFunction).K;
 
                         componentWithKoefInPeriod.Add(new ComponentWithKoef
                         { Koeffs = koeffsOfComponent, PeakData = component });

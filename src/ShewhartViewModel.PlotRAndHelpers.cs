@@ -701,8 +701,7 @@ namespace ShewhartControlCards
                 var component = RegistryHelper.GetRegistryValue("Rennodex\\Analytic30", "Data");
                 var pathAnalytic = RegistryHelper.GetRegistryValue("Rennodex\\Analytic31", "Path");
 
-                ProcessStartInfo startInfo;
-                startInfo = new ProcessStartInfo
+                var startInfo = new ProcessStartInfo
                 {
                     FileName = pathAnalytic,
                     UseShellExecute = false

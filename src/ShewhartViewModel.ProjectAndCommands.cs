@@ -553,7 +553,7 @@ namespace ShewhartControlCards
             if (!LostDataSaveChanges())
                 return;
 
-            TitleName = ShewhartControlCards.Properties.Resources.ShewhartViewModel_TitleName + " " + Version;
+            TitleName = Resources.ShewhartViewModel_TitleName + " " + Version;
 
             PeriodCollection.Clear();
             AllPeaksCollections.Clear();

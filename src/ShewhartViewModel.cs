@@ -5,6 +5,7 @@ namespace ShewhartControlCards
     using OxyPlot.Axes;
     using OxyPlot.Series;
     using ShewhartControlCards.HelperClasses;
+    using ShewhartControlCards.ManualInput;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
@@ -133,8 +134,8 @@ namespace ShewhartControlCards
             _subGroups = new ObservableCollection<SubGroup>();
             _passCart = new ObservableCollection<PassportCart>();
             _outputCart = new ObservableCollection<PassportCart>();
-            InputManualComponents = new ObservableCollection<ShewhartControlCards.ManualInput.InputManualComponent>();
-            ReturnManualComponents = new ObservableCollection<ShewhartControlCards.ManualInput.InputManualComponent>();
+            InputManualComponents = new ObservableCollection<InputManualComponent>();
+            ReturnManualComponents = new ObservableCollection<InputManualComponent>();
             FilteredCheckableChromatograms = new List<Rennodex.Chromatogram.Model.Chromatogram>();
             SavedFilteredIndividualChroms = new List<string>();
             // CreateOutput fills rows 0-5 by index.
@@ -851,8 +852,8 @@ namespace ShewhartControlCards
         public List<string> ChromatogramsFileList { get; set; }
         public List<string> MethodsFileList { get; set; }
         public List<string> MethodList { get; set; }
-        public ObservableCollection<ShewhartControlCards.ManualInput.InputManualComponent> InputManualComponents { get; set; }
-        public ObservableCollection<ShewhartControlCards.ManualInput.InputManualComponent> ReturnManualComponents { get; set; }
+        public ObservableCollection<InputManualComponent> InputManualComponents { get; set; }
+        public ObservableCollection<InputManualComponent> ReturnManualComponents { get; set; }
         public List<string> TypeCart { get; set; }
         public ObservableCollection<DataPoint> Points { get; set; }
         public ObservableCollection<DataPoint> CentralPoints { get; set; }
