@@ -304,7 +304,7 @@ namespace ShewhartControlCards
         /// <summary>
         /// Re-applies the saved selection: components whose peak name equals a saved name are
         /// checked, and project chromatograms whose analysis date matches a saved entry are added
-        /// to FilteredCheckableChromatograms.
+        /// to FilteredCheckableChromatograms, from which a picked card's peaks are collected.
         /// </summary>
         private void CheckingComponentWhenOpen()
         {
@@ -334,6 +334,9 @@ namespace ShewhartControlCards
                     }
                 }
             }
+            // A card of picked chromatograms is built from those alone, as on OK in CheckingChromatograms.
+            if (IsIndividualSelectChromatogram && FilteredCheckableChromatograms.Count > 0)
+                CollectAllChromatograms(FilteredCheckableChromatograms);
         }
 
         #region ClearLog

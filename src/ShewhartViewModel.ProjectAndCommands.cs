@@ -154,11 +154,6 @@ namespace ShewhartControlCards
                     _allChromatogramsProject.Add(package.Chromatogram);
                 }
 
-                if (IsIndividualSelectChromatogram)
-                {
-                    MessageBox.Show("Individual");
-                }
-
                 // A fresh copy of the list is passed, so CollectAllChromatograms can clear and
                 // rebuild collections without changing the sequence it walks.
                 CollectAllChromatograms(AllChromatogramsProject.ToList());
@@ -739,6 +734,8 @@ namespace ShewhartControlCards
                 CheckedComponentCollection.Clear();
                 SelectedComponents.Clear();
                 AllPeaksCollections.Clear();
+                SavedFilteredIndividualChroms.Clear();
+                FilteredCheckableChromatograms.Clear();
 
                 OpenFile(dialog.FileName);
             }
@@ -827,6 +824,9 @@ namespace ShewhartControlCards
                     for (int z = 0; z < CountPeriod; z++)
                     {
                         CreationPeriod(z, false);
+                        // The unit is taken as in ConfirmComponent, before the passport is drawn.
+                        if (PeriodCollection.Count > 0 && PeriodCollection[0].CardComponents[0].SubgroupCollection.Count > 0)
+                            MeasurementUnit = PeriodCollection[0].CardComponents[0].SubgroupCollection.First().WatchGroupCollection.First().PeakData.Concentration.Unit;
                         DrawCard(z, 0);
                     }
                     IsAddingPeriod = false;
